@@ -1,0 +1,19 @@
+public class Club : Weapon
+{
+    public Club()
+    {
+        itemType = ItemType.Club;
+    }
+    
+    /// <summary>
+    /// Club allows Strength, Defense and Luck, matching other non-axe weapons.
+    /// </summary>
+    public override StatType[] GetValidStats()
+    {
+        return new StatType[] { 
+                        StatType.Strength, 
+                        StatType.Defense, 
+                        StatType.Luck 
+        };
+    }    
+}
