@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from an empty engine world.
+/// </summary>
+public abstract class EngineTest
+{
+	protected EngineTest() { EngineLoop.Reset(); }
+
+	/// <summary>A component on a new object, its fields set before Awake, as a scene would.</summary>
+	protected static T Make<T>(Action<T> setup = null, string name = null) where T : Component
+	{
+		GameObject go = new GameObject(name ?? typeof(T).Name);
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		if (setup != null) setup(c);
+		go.SetActive(true);
+		return c;
+	}
+
+	protected static T Child<T>(Component parent, string name = null) where T : Component
+	{
+		GameObject go = new GameObject(name ?? typeof(T).Name);
+		go.transform.SetParent(parent.transform, false);
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>What the action writes to standard output.</summary>
+	protected static string Output(Action action)
+	{
+		TextWriter old = Console.Out;
+		StringWriter w = new StringWriter();
+		Console.SetOut(w);
+		try { action(); }
+		finally { Console.SetOut(old); }
+		return w.ToString();
+	}
+}
