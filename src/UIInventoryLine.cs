@@ -21,7 +21,7 @@ public class UIInventoryLine : MonoBehaviour
         // made positive.
         this.vLine.width = Mathf.Abs(Mathf.Clamp(Mathf.RoundToInt(a.y + num), -3000, Mathf.RoundToInt(this.lineSegments[0].localPosition.y)));
         this.lineSegments[2].localPosition = new Vector3(this.lineSegments[2].localPosition.x, Mathf.Clamp(a.y + 1f + num, -3000f, this.lineSegments[0].localPosition.y), 0f);
-        if (this.charPanel.owner.rpgCharacter.inputMode != RPGCharacter.RPGCharacterInputMode.Gamepad)
+        if (this.charPanel.owner.rpgCharacter.inputMode != InputMode.Gamepad)
         {
             this.scaleFactor = a.y + num;
             // Outside the range (1, -Screen.height) the target is off-screen, so segments hide and

@@ -27,7 +27,7 @@ namespace RPG
 			} 
 		}
 		
-		public void AddKey(int playerid, Key item, RPG.Tile tile = null) {
+		public void AddKey(int playerid, Key item, Tile tile = null) {
 			if (item == Key.Start) {
 				stime = Convert.ToInt32((decimal)Time.time*10);
 			}

@@ -1,0 +1,168 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The enemy AI that every enemy type builds on: a state machine of pathfinding, steering,
+/// attacking and death, spawned through the network with its marker's data.
+/// </summary>
+public class EnemyController : MonoBehaviour
+{
+	public Transform _transform;
+	public Animator _animator;
+	public Collider _collider;
+	public Rigidbody _rigidbody;
+	public SkinnedMeshRenderer _skinRenderer;
+	public PhotonView _pview;
+	public SphereCollider awakeCollider;
+
+	public CharController targetController;
+	public CharController lastAttacker;
+	public EnemyMarker parentMarker;
+	public int levelOffset;
+	public EnemyController summonedBy;
+	public bool isSummoned;
+	public List<EnemyController> spawnedEnemies = new List<EnemyController>();
+	public int maxSpawnedEnemies;
+
+	public CombatType combatType;
+	public LayerMask tileMask;
+	public bool setup;
+	public bool attacking;
+	public bool defending;
+	public bool blockInput;
+	public bool invincible;
+	public bool stunned;
+	public bool moved;
+	public bool highClimbing;
+	public bool targetInSight;
+	public bool useLungeRange;
+	public float rangeFromTarget;
+	public float targetDistanceFromPathEnd;
+	public Vector3 currentTarget;
+	public float meleeAttackRange;
+	public float rangedAttackRange;
+	public float lungeAttackRange;
+	public float attackSpeed;
+	public float nextAttackTime;
+	public float nextSwitchState;
+	public int[] anims_RangedAttacks;
+	public Projectile rangedProjectile;
+	public Transform rangedFirePoint;
+
+	EnemyStates state;
+
+	public EnemyStates CurrentAIState
+	{
+		get { return state; }
+	}
+
+	public float GetDamageAmount()
+	{
+		return 0f;
+	}
+
+	public void CheckHeightDeath()
+	{
+	}
+
+	public void ProcessDots()
+	{
+	}
+
+	public void ProcessTraps()
+	{
+	}
+
+	public void UpdateLineOfSight(bool force = false)
+	{
+	}
+
+	protected virtual void LateUpdate()
+	{
+	}
+
+	public virtual void SetupEnemy()
+	{
+	}
+
+	protected virtual void OnEnteredCombat()
+	{
+	}
+
+	protected virtual void OnExitedCombat()
+	{
+	}
+
+	public virtual void StartAttack()
+	{
+	}
+
+	public virtual void DeployAttack(int type)
+	{
+	}
+
+	public virtual void TriggerDamage(CharController target, float multiplier = 1f)
+	{
+	}
+
+	public virtual void KillUnit()
+	{
+	}
+
+	public virtual void FinishedDeathAnimation()
+	{
+	}
+
+	public virtual void OnSpecialAttack(int state)
+	{
+	}
+
+	public virtual void OnSpecialAttackApex()
+	{
+	}
+
+	public virtual void ToggleWeaponCollider(int state)
+	{
+	}
+
+	public virtual void ToggleChargeMovement(int state)
+	{
+	}
+
+	public virtual void OnAttackStartEnd(int state)
+	{
+	}
+
+	public virtual void SwitchAIState(EnemyStates newState)
+	{
+		state = newState;
+	}
+
+	public virtual void StunUnit(float time)
+	{
+	}
+
+	public virtual void ResetIdle()
+	{
+	}
+
+	public virtual void OnCollisionEnter(Collision collision)
+	{
+	}
+
+	protected virtual void State_Attacking()
+	{
+	}
+
+	protected virtual void State_CombatSteering()
+	{
+	}
+
+	protected virtual void State_CombatPathfinding()
+	{
+	}
+
+	protected virtual void HighClimb(Tile t)
+	{
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A saved record of AdventureData.
+/// </summary>
+public class EnemyMarkerData
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A marker for an NPC.
+/// </summary>
+public class NPCMarker : Marker
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// A player's character and inventory panel.
+/// </summary>
+public class UICharacterPanel : MonoBehaviour
+{
+	public CharController owner;
+}

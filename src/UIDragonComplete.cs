@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// The panel shown when the dragon is defeated.
+/// </summary>
+public class UIDragonComplete : MonoBehaviour
+{
+	public static UIDragonComplete inst;
+
+	void Awake()
+	{
+		inst = this;
+	}
+
+	public void Toggle(bool state)
+	{
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// The panel shown when a player dies.
+/// </summary>
+public class UIPanelPlayerDeath : MonoBehaviour
+{
+	public static UIPanelPlayerDeath inst;
+
+	void Awake()
+	{
+		inst = this;
+	}
+
+	public void Toggle(bool state)
+	{
+	}
+}
