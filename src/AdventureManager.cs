@@ -20,6 +20,10 @@ public class AdventureManager : MonoBehaviour
 
 	public void SetUnsaved()
 	{
+		if (currentAdventure != null)
+		{
+			currentAdventure.unsaved = true;
+		}
 	}
 
 	public void Load_MapAdventures()

@@ -25,10 +25,24 @@ public class LevelManager : MonoBehaviour
 	public List<GameObject> _itemsToRebuild = new List<GameObject>();
 	public List<TileMask> _maskTiles = new List<TileMask>();
 	public List<TrapSpinning> _spinningTraps = new List<TrapSpinning>();
+	/// <summary>
+	/// The level's build budget.
+	/// </summary>
+	public int levelPoints;
 
 	void Awake()
 	{
 		inst = this;
+	}
+
+	void Update()
+	{
+		// Tile edits ask for the path graph to be scanned again.
+		if (dirtyPathScan && AstarPath.active != null)
+		{
+			AstarPath.active.Scan();
+			dirtyPathScan = false;
+		}
 	}
 
 	public void AddPlayOnlyGameObject(GameObject go)
@@ -37,5 +51,6 @@ public class LevelManager : MonoBehaviour
 
 	public void AddPoints(int points)
 	{
+		levelPoints += points;
 	}
 }

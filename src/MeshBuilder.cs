@@ -771,7 +771,8 @@ public class MeshBuilder : MonoBehaviour
                 {
                     if (tile._layer == currentMeshLayer)
                     {
-                        int mid = tile._meshID;
+                        // Obscured tiles are counted under the transparent mesh they are written to.
+                        int mid = tile._obscure ? _meshFilter.Count - 1 : tile._meshID;
 
                         if (tileCount.ContainsKey(mid))
                         {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +7,8 @@ using UnityEngine;
 public class PropManager : MonoBehaviour
 {
 	public static PropManager inst;
+
+	public List<Prop> _props = new List<Prop>();
 
 	void Awake()
 	{
@@ -18,9 +21,25 @@ public class PropManager : MonoBehaviour
 
 	public void DestroyAllProps()
 	{
+		foreach (Prop p in _props)
+		{
+			if (p != null)
+			{
+				Destroy(p.gameObject);
+			}
+		}
+		_props.Clear();
 	}
 
+	/// <summary>
+	/// Takes one prop off its tile and destroys it, leaving the list of props as it is.
+	/// </summary>
 	public void RemovePropIgnorePropArray(Prop prop)
 	{
+		if (prop.tile != null)
+		{
+			prop.tile.RemoveProp(prop);
+		}
+		Destroy(prop.gameObject);
 	}
 }

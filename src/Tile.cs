@@ -652,16 +652,16 @@ public class Tile : MonoBehaviour {
 			found = false;
 			for(int i = 0; i < 8; i += 2)
 			{
-				if(_sides.Length > i && _sides[i] != null)
+				if(_sides.Length > i / 2 && _sides[i / 2] != null)
 				{
 					if(_neighboursWater[i])
 					{
-						_sides[i]._type = TileSideType.Beveled;
+						_sides[i / 2]._type = TileSideType.Beveled;
 						found = true;
 					}
 					else
 					{
-						_sides[i]._type = TileSideType.Normal;
+						_sides[i / 2]._type = TileSideType.Normal;
 					}
 				}
 				else

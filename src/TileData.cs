@@ -65,6 +65,7 @@ public class TileData  {
 		
 		mID = from._meshID;
 		bID = from._meshBlockID;
+		tID = from._textureID;
 
 		v = from._visible;
 		
@@ -76,6 +77,9 @@ public class TileData  {
 		cT = from._centerTop;
 
 		h = from._height;
+
+		s = from._noSides ? 0 : 1;
+		p = from.canNav ? 1 : 0;
 
 		// A missing neighbour is saved as -1, so a loaded tile can tell empty slots from tile ID
 		// 0.
@@ -98,8 +102,7 @@ public class TileData  {
 	}
 	
 	/// <summary>
-	/// tID, s and p are read here but never filled from a Tile, so a fresh copy restores s and p as
-	/// 1 and tID as 0.
+	/// s is 0 for a tile without sides and p is 1 for a tile that can be navigated.
 	/// </summary>
 	public void GetTileFromData(ref Tile to){
 

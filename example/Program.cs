@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The start: loads the scene and plays a short session through the game's own calls, ticking
+/// frames as Unity would, and prints what the game did.
+/// </summary>
+public static class Program
+{
+	public static void Main()
+	{
+		Scene scene = Scene.Load();
+		EngineLoop.Tick();
+		Theme theme = ThemeManager.inst.currentTheme;
+
+		Console.WriteLine("== Level editor: lay out a 4 x 4 field, water, lava, steps and a bridge");
+		for (int x = 0; x < 4; x++)
+			for (int z = 0; z < 4; z++)
+				scene.AddTile(TileType.Normal, x, z);
+		scene.AddTile(TileType.Water, 4, 1);
+		scene.AddTile(TileType.Lava, 4, 2);
+		scene.AddTile(TileType.Steps, 5, 0);
+		scene.AddTile(TileType.Bridge, 0, 3, 1.8f);
+		EngineLoop.Tick(2);
+
+		Console.WriteLine("== Paint, raise and lower");
+		Tile[] tiles = MeshBuilder.inst._tiles.ToArray();
+		tiles[5].PaintTile(3, 0);
+		tiles[6].PaintTile(5, 0);
+		tiles[9].PaintTile(2, 0);
+		tiles[10].PaintTile(6, 0);
+		tiles[5].GrowHeight(1f);
+		tiles[6].Lift();
+		tiles[6].GrowHeight(5f);
+		tiles[6].Lower();
+		tiles[15].GrowHeight(2.5f);
+		tiles[3].Lift();
+		foreach (Tile t in MeshBuilder.inst._tiles)
+			t.ScanWaterNeighbours();
+		MeshBuilder.inst.FindSeams(MaterialCategories.Grass);
+		MeshBuilder.inst.BuildMesh();
+		EngineLoop.Tick(2);
+
+		foreach (Tile t in MeshBuilder.inst._tiles)
+			Console.WriteLine("{0,-16} bottom {1:0.00} top {2:0.00} paint {3,-10} neighbours {4}", t.name, t._centerBottom.y, t._centerTop.y,
+				t._meshID < theme.meshMaterials.Count ? theme.meshMaterials[t._meshID].name : t._Type.ToString(), t._neighbours.Count(n => n != null));
+		foreach (MeshFilter f in MeshBuilder.inst._meshFilter)
+			Console.WriteLine("mesh {0,-24} vertices {1,4} triangles {2,4}", f.name, f.mesh.vertexCount, f.mesh.triangles.Length / 3);
+		foreach (UIEditorError e in scene.errors.errors)
+			Console.WriteLine("error panel: {0}", e.error.text);
+		Console.WriteLine("stats: tiles {0}, enemy cost/points {1}", scene.stats.tilesLabel.text, scene.stats.ratioLabel.text);
+
+		Console.WriteLine("== Paint toolbar");
+		scene.paint.PopulateInitial();
+		scene.paint.PopulateSamples();
+		foreach (UIToolbarTab tab in scene.paint.tabsList.Where(t => t.gameObject.activeSelf))
+			Console.WriteLine("tab {0}{1}", tab.tabName, tab == scene.paint.cachedTabItem ? " (open)" : "");
+		foreach (UITextureSample sample in scene.paint.samples.Where(s => s.gameObject.activeSelf))
+			Console.WriteLine("sample {0}{1}", sample.description, sample.keys == scene.paint.container.currentControl ? " (focus)" : "");
+
+		EngineLoop.Tick(240);
+		Console.WriteLine("error panel lines after 4 s: {0}", scene.errors.errors.Count);
+	}
+}
