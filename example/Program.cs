@@ -61,5 +61,21 @@ public static class Program
 
 		EngineLoop.Tick(240);
 		Console.WriteLine("error panel lines after 4 s: {0}", scene.errors.errors.Count);
+
+		Console.WriteLine("== Markers: the spawn, an enemy, a trap; then Test and back");
+		MarkerManager.inst.AddMarker("PlayerSpawn", tiles[0], false);
+		EnemyMarker goblin = (EnemyMarker)MarkerManager.inst.AddMarker("GoblinMarker", tiles[10], false);
+		MarkerManager.inst.AddMarker("Spikes", tiles[12], false);
+		EngineLoop.Tick();
+		Console.WriteLine("spawn on {0}; enemy markers {1}, cost {2}; goblin id {3}", LevelManager.inst.markerPlayerSpawn.name,
+			EnemyManager.inst.enemyMarkers.Count, EnemyMarker.enemyCost, goblin.id);
+		LevelManager.inst.SetEditMode(EditModes.Test);
+		EngineLoop.Tick(5);
+		foreach (EnemyController e in UnityEngine.Object.FindObjectsOfType<EnemyController>())
+			Console.WriteLine("spawned {0} at {1} from marker {2}, level offset {3}", e.name, e.transform.position, e.parentMarker.name, e.levelOffset);
+		Console.WriteLine("goblin marker visual shown: {0}", goblin.visual.activeSelf);
+		LevelManager.inst.SetEditMode(EditModes.Craft);
+		EngineLoop.Tick();
+		Console.WriteLine("back to craft: enemies {0}, goblin marker visual shown: {1}", UnityEngine.Object.FindObjectsOfType<EnemyController>().Length, goblin.visual.activeSelf);
 	}
 }

@@ -21,6 +21,14 @@ public class Scene
 	public UIEditorStats stats;
 	public UIToolbarPaint paint;
 	public readonly Dictionary<TileType, Tile> tilePrefabs = new Dictionary<TileType, Tile>();
+	public NM nm;
+	public EnemyManager enemies;
+	public NPCManager npcs;
+	public CameraManager cameras;
+	public UIEnemyControlManager enemyPanel;
+	public MoveUVs waterScroll;
+	public TileMask maskPrefab;
+	public CharController playerPrefab;
 
 	/// <summary>
 	/// A new scene: everything before is destroyed.
@@ -182,8 +190,156 @@ public class Scene
 		paint.rootOpen = true;
 		Activate(paint);
 
+		BuildPlay();
+
 		// The level loader's part: one mesh per paint of the theme.
 		meshes.BuildDynamicMeshes();
+	}
+
+	/// <summary>
+	/// What placing and playing need: markers, enemies, props, traps, masks, the player.
+	/// </summary>
+	void BuildPlay()
+	{
+		nm = Activate(Add<NM>("NM"));
+		npcs = Activate(Add<NPCManager>("NPCManager"));
+		cameras = Add<CameraManager>("CameraManager");
+		cameras.actualCamera[0] = New("Camera", cameras.transform).transform;
+		cameras.actualCamera[0].position = new Vector3(0f, 10f, -10f);
+		Activate(cameras);
+
+		enemyPanel = Add<UIEnemyControlManager>("EnemyPanel");
+		enemyPanel.root = New("Root", enemyPanel.transform);
+		enemyPanel.nameLabel = Add<UILabel>("Name", enemyPanel.root.transform);
+		enemyPanel.descriptionLabel = Add<UILabel>("Description", enemyPanel.root.transform);
+		Activate(enemyPanel);
+
+		Marker spawn = MarkerPrefab(Add<Marker>("PlayerSpawn"), MarkerType.Exit);
+		Resources.Add("Markers/", spawn.gameObject);
+		MarkerPrefab(Add<Marker>("PlayerExit"), MarkerType.Exit);
+
+		TrapSpikes spikes = Add<TrapSpikes>("Spikes");
+		spikes._transform = New("Blades", spikes.transform).transform;
+		TrapPrefab(spikes);
+		TrapSpear spear = Add<TrapSpear>("Spear");
+		spear._transform = New("Shaft", spear.transform).transform;
+		spear.scaleTriggered = Vector3.one;
+		spear.scaleClosed = new Vector3(1f, 0.1f, 1f);
+		TrapPrefab(spear);
+		TrapSpinning spinner = Add<TrapSpinning>("Spinner");
+		spinner._transform = New("Blades", spinner.transform).transform;
+		TrapPrefab(spinner);
+		TrapDamageOverTime poison = Add<TrapDamageOverTime>("Poison");
+		poison.effectDuration = 3f;
+		TrapPrefab(poison);
+
+		Prop hidden = Add<Prop>("PlayerSpawn");
+		Resources.Add("Props/HIDDEN/PlayerSpawn", Prefab(hidden).gameObject);
+		Ladder ladder = Add<Ladder>("Ladder");
+		Prop ladderProp = ladder.gameObject.AddComponent<Prop>();
+		ladderProp.onTileChange.Add(new EventDelegate(ladder, "OnTileChange"));
+		ladder.ladderProp = ladderProp;
+		ladder.ladderRoot = New("Pieces", ladder.transform).transform;
+		ladder.origin = New("Origin", ladder.transform).transform;
+		ladder.origin.localPosition = new Vector3(0.7f, 0f, 0f);
+		ladder.capsuleCollider = ladder.gameObject.AddComponent<CapsuleCollider>();
+		ladder.capsuleCollider.isTrigger = true;
+		ladder.ladderPieces = new GameObject[10];
+		for (int i = 0; i < 10; i++) ladder.ladderPieces[i] = New("Piece" + i, ladder.ladderRoot);
+		Resources.Add("Props/Ladders/Ladder", Prefab(ladder).gameObject);
+
+		maskPrefab = Add<TileMask>("Mask");
+		maskPrefab._mask = Add<MeshRenderer>("Fog", maskPrefab.transform);
+		maskPrefab._mask.sharedMaterial = Mat("Fog");
+		maskPrefab._mask.sharedMaterial.color = Color.black;
+		maskPrefab._maskWhite = Mat("Fog White");
+		maskPrefab._collider = maskPrefab.gameObject.AddComponent<BoxCollider>();
+		maskPrefab._collider.isTrigger = true;
+		Prefab(maskPrefab);
+
+		playerPrefab = Add<CharController>("Player");
+		playerPrefab._transform = playerPrefab.transform;
+		playerPrefab._pview = playerPrefab.gameObject.AddComponent<PhotonView>();
+		playerPrefab.gameObject.AddComponent<Rigidbody>().useGravity = false;
+		CapsuleCollider body = playerPrefab.gameObject.AddComponent<CapsuleCollider>();
+		body.center = new Vector3(0f, 1f, 0f);
+		body.radius = 0.3f;
+		playerPrefab._collider = body;
+		playerPrefab.tag = "Player";
+		Prefab(playerPrefab);
+
+		enemies = Add<EnemyManager>("EnemyManager");
+		EnemyController goblin = EnemyPrefab(Add<EnemyController>("Goblin"));
+		EnemyMarker goblinMarker = EnemyMarkerPrefab("Goblin", goblin);
+		EnemyMarker randomMarker = EnemyMarkerPrefab("Random", null);
+		randomMarker.enemyName = "随机\0\0\0\0";
+		enemies.enemyPrefabs = new[] { goblinMarker, randomMarker };
+		Multiplier number = Add<Multiplier>("Multiplier");
+		number.label = Add<UILabel>("Label", number.transform);
+		enemies.multiplierPrefab = Prefab(number);
+		enemies.pathMaterial = Mat("Path");
+		Activate(enemies);
+
+		waterScroll = Add<MoveUVs>("WaterScroll");
+		waterScroll._material = Mat("Water");
+		waterScroll.properties = new[] { "_MainTex" };
+		Activate(waterScroll);
+	}
+
+	static T MarkerPrefab<T>(T m, MarkerType type) where T : Marker
+	{
+		m.markerType = type;
+		m.visual = New("Visual", m.transform);
+		m.visual.AddComponent<MeshRenderer>().sharedMaterial = Mat(m.name);
+		Resources.Add("Markers/" + m.name, m.gameObject);
+		return Prefab(m);
+	}
+
+	static void TrapPrefab(TrapBase trap)
+	{
+		trap.gameObject.AddComponent<Marker>();
+		BoxCollider box = trap.gameObject.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.center = new Vector3(0f, 0.25f, 0f);
+		box.size = new Vector3(0.9f, 0.5f, 0.9f);
+		MarkerPrefab(trap.GetComponent<Marker>(), MarkerType.Exit);
+	}
+
+	static EnemyController EnemyPrefab(EnemyController e)
+	{
+		e._transform = e.transform;
+		e._pview = e.gameObject.AddComponent<PhotonView>();
+		e._animator = e.gameObject.AddComponent<Animator>();
+		e._rigidbody = e.gameObject.AddComponent<Rigidbody>();
+		e._rigidbody.useGravity = false;
+		CapsuleCollider body = e.gameObject.AddComponent<CapsuleCollider>();
+		body.center = new Vector3(0f, 0.5f, 0f);
+		body.radius = 0.3f;
+		body.height = 1f;
+		e._collider = body;
+		e.awakeCollider = Add<SphereCollider>("Awake", e.transform);
+		e.awakeCollider.isTrigger = true;
+		e.awakeCollider.radius = 4f;
+		e.tileMask = 1 << TileLayer;
+		Resources.Add(e.name, e.gameObject);
+		return Prefab(e);
+	}
+
+	static EnemyMarker EnemyMarkerPrefab(string name, EnemyController enemy)
+	{
+		EnemyMarker m = Add<EnemyMarker>(name + "Marker");
+		m.enemyName = name;
+		m.enemyDescription = "A " + name.ToLower();
+		m.enemyPrefab = enemy;
+		m.enemyPrefabList = new EnemyController[0];
+		m.respawning = true;
+		m.difficultyPoints = 2f;
+		m.seeker = m.gameObject.AddComponent<Seeker>();
+		m.card = New("Card", m.transform).transform;
+		m.keyIcon = Add<MeshRenderer>("Key", m.transform);
+		m.keyIcon.sharedMaterial = Mat("Key");
+		m.selectedVisual = Add<MeshRenderer>("Selected", m.transform);
+		return MarkerPrefab(m, MarkerType.Enemy);
 	}
 
 	static MeshFilter MeshPrefab(string name)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -12,9 +13,11 @@ public class CharController : MonoBehaviour
 	public RPGCharacter rpgCharacter;
 	public bool moving;
 	public bool inMenu;
+	public List<Effect> effects = new List<Effect>();
 
 	public void AddEffect(Effect effect)
 	{
+		effects.Add(effect);
 	}
 
 	public void KnockbackCharacter(Vector3 direction, float force)

@@ -56,6 +56,34 @@ public class EnemyController : MonoBehaviour
 		get { return state; }
 	}
 
+	void Awake()
+	{
+		// Enemies only live while the level is tested.
+		if (LevelManager.inst != null)
+		{
+			LevelManager.inst.AddPlayOnlyGameObject(gameObject);
+		}
+	}
+
+	/// <summary>
+	/// The spawn's data leads back to its marker: its index in the level's enemy markers, the level
+	/// offset, and whether another enemy summoned it.
+	/// </summary>
+	void Start()
+	{
+		_pview = GetComponent<PhotonView>();
+		object[] data = _pview == null ? null : _pview.instantiationData;
+		if (data != null && data.Length > 2)
+		{
+			int index = (int)data[0];
+			List<EnemyMarker> markers = EnemyManager.inst.enemyMarkers;
+			parentMarker = index >= 0 && index < markers.Count ? markers[index] : null;
+			levelOffset = (int)data[1];
+			isSummoned = (bool)data[2];
+		}
+		SetupEnemy();
+	}
+
 	public float GetDamageAmount()
 	{
 		return 0f;

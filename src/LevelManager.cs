@@ -29,6 +29,12 @@ public class LevelManager : MonoBehaviour
 	/// The level's build budget.
 	/// </summary>
 	public int levelPoints;
+	/// <summary>
+	/// Seconds between the turns of the spinning traps in Test.
+	/// </summary>
+	public float spinInterval = 2f;
+	float nextSpin;
+	List<GameObject> playOnly = new List<GameObject>();
 
 	void Awake()
 	{
@@ -37,16 +43,66 @@ public class LevelManager : MonoBehaviour
 
 	void Update()
 	{
-		// Tile edits ask for the path graph to be scanned again.
-		if (dirtyPathScan && AstarPath.active != null)
+		// Tile edits ask for the items on tiles to be rebuilt and the path graph to be scanned
+		// again.
+		if (dirtyPathScan)
 		{
-			AstarPath.active.Scan();
+			foreach (GameObject go in _itemsToRebuild.ToArray())
+			{
+				go.SendMessage("Rebuild", SendMessageOptions.DontRequireReceiver);
+			}
+			if (AstarPath.active != null)
+			{
+				AstarPath.active.Scan();
+			}
 			dirtyPathScan = false;
+		}
+		if (currentEditMode == EditModes.Test && Time.time >= nextSpin)
+		{
+			nextSpin = Time.time + spinInterval;
+			foreach (TrapSpinning trap in _spinningTraps.ToArray())
+			{
+				trap.Spin(trap._transform.localEulerAngles + new Vector3(0f, 90f, 0f));
+			}
+		}
+	}
+
+	/// <summary>
+	/// Switches between crafting the level and testing it. Entering Test tells the markers and
+	/// darkens the tile masks again; going back tells the markers and removes what only play made.
+	/// </summary>
+	public void SetEditMode(EditModes mode)
+	{
+		if (mode == currentEditMode)
+		{
+			return;
+		}
+		currentEditMode = mode;
+		if (mode == EditModes.Test)
+		{
+			MarkerManager.inst.NotifyMarkersGameModeStart();
+			foreach (TileMask mask in _maskTiles.ToArray())
+			{
+				mask.Reset(true);
+			}
+		}
+		else
+		{
+			MarkerManager.inst.NotifyMarkersCraftModeStart();
+			foreach (GameObject go in playOnly)
+			{
+				if (go != null)
+				{
+					Destroy(go);
+				}
+			}
+			playOnly.Clear();
 		}
 	}
 
 	public void AddPlayOnlyGameObject(GameObject go)
 	{
+		playOnly.Add(go);
 	}
 
 	public void AddPoints(int points)

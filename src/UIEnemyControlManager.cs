@@ -7,6 +7,10 @@ public class UIEnemyControlManager : MonoBehaviour
 {
 	public static UIEnemyControlManager inst;
 
+	public GameObject root;
+	public UILabel nameLabel;
+	public UILabel descriptionLabel;
+
 	void Awake()
 	{
 		inst = this;
@@ -14,9 +18,20 @@ public class UIEnemyControlManager : MonoBehaviour
 
 	public void Show(bool state)
 	{
+		root.SetActive(state);
 	}
 
+	/// <summary>
+	/// Shows the selected enemy marker's enemy.
+	/// </summary>
 	public void RefreshEnemy()
 	{
+		EnemyMarker m = EnemyMarker.current;
+		Show(m != null);
+		if (m != null)
+		{
+			nameLabel.text = m.enemyName;
+			descriptionLabel.text = m.enemyDescription;
+		}
 	}
 }

@@ -123,15 +123,31 @@ public class UIDraggablePanel : MonoBehaviour
 	public void ResetPosition() { transform.localPosition = Vector3.zero; }
 }
 
+/// <summary>A call of a method by name on a target script, kept as data so that it survives
+/// Instantiate with its target remapped.</summary>
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
-	readonly Callback callback;
+	public MonoBehaviour target;
+	public string methodName;
 
-	public EventDelegate(Callback call) { callback = call; }
+	public EventDelegate() { }
 
-	public void Execute() { if (callback != null) callback(); }
+	public EventDelegate(MonoBehaviour target, string methodName)
+	{
+		this.target = target;
+		this.methodName = methodName;
+	}
+
+	public EventDelegate(Callback call) : this(call.Target as MonoBehaviour, call.Method.Name) { }
+
+	public void Execute()
+	{
+		object r;
+		if (target != null) EngineLoop.TryCall(target, methodName, null, false, out r);
+	}
 
 	public static void Execute(List<EventDelegate> list)
 	{

@@ -64,12 +64,21 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type)
 		{
-			foreach (GameObject go in EngineLoop.objects.ToArray())
-				if (go.activeInHierarchy)
-					foreach (Component c in go.components)
-						if (type.IsInstanceOfType(c)) return c;
-			return null;
+			Object[] all = FindObjectsOfType(type);
+			return all.Length > 0 ? all[0] : null;
 		}
+
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> found = new List<Object>();
+			foreach (GameObject go in EngineLoop.objects.ToArray())
+				if (!go.isAsset && go.activeInHierarchy)
+					foreach (Component c in go.components)
+						if (type.IsInstanceOfType(c)) found.Add(c);
+			return found.ToArray();
+		}
+
+		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 	}
