@@ -9,6 +9,7 @@ using UnityEngine;
 public class Scene
 {
 	public const int TileLayer = 8;
+	public const int EnemyLayer = 9;
 
 	public GM gm;
 	public LevelManager level;
@@ -29,6 +30,7 @@ public class Scene
 	public MoveUVs waterScroll;
 	public TileMask maskPrefab;
 	public CharController playerPrefab;
+	public readonly Dictionary<string, EnemyController> enemyPrefabs = new Dictionary<string, EnemyController>();
 
 	/// <summary>
 	/// A new scene: everything before is destroyed.
@@ -37,6 +39,7 @@ public class Scene
 	{
 		EngineLoop.Reset();
 		LayerMask.names[TileLayer] = "Tile";
+		LayerMask.names[EnemyLayer] = "EnemyUnit";
 		Scene s = new Scene();
 		s.Build();
 		return s;
@@ -266,14 +269,22 @@ public class Scene
 		body.radius = 0.3f;
 		playerPrefab._collider = body;
 		playerPrefab.tag = "Player";
+		playerPrefab.tileMask = 1 << TileLayer;
+		playerPrefab.GetComponent<Rigidbody>().drag = 8f;
+		BoxCollider sword = Add<BoxCollider>("Sword", playerPrefab.transform);
+		sword.tag = "PlayerWeapon";
+		sword.isTrigger = true;
+		sword.enabled = false;
 		Prefab(playerPrefab);
 
 		enemies = Add<EnemyManager>("EnemyManager");
-		EnemyController goblin = EnemyPrefab(Add<EnemyController>("Goblin"));
-		EnemyMarker goblinMarker = EnemyMarkerPrefab("Goblin", goblin);
+		BuildEnemies();
+		List<EnemyMarker> markerPrefabs = new List<EnemyMarker>();
+		foreach (EnemyController e in enemyPrefabs.Values) markerPrefabs.Add(EnemyMarkerPrefab(e.name, e));
 		EnemyMarker randomMarker = EnemyMarkerPrefab("Random", null);
 		randomMarker.enemyName = "随机\0\0\0\0";
-		enemies.enemyPrefabs = new[] { goblinMarker, randomMarker };
+		markerPrefabs.Add(randomMarker);
+		enemies.enemyPrefabs = markerPrefabs.ToArray();
 		Multiplier number = Add<Multiplier>("Multiplier");
 		number.label = Add<UILabel>("Label", number.transform);
 		enemies.multiplierPrefab = Prefab(number);
@@ -305,24 +316,147 @@ public class Scene
 		MarkerPrefab(trap.GetComponent<Marker>(), MarkerType.Exit);
 	}
 
-	static EnemyController EnemyPrefab(EnemyController e)
+	static int Hash(string state) { return Animator.StringToHash(state); }
+
+	static GameObject Thing(string name)
 	{
-		e._transform = e.transform;
-		e._pview = e.gameObject.AddComponent<PhotonView>();
-		e._animator = e.gameObject.AddComponent<Animator>();
-		e._rigidbody = e.gameObject.AddComponent<Rigidbody>();
-		e._rigidbody.useGravity = false;
-		CapsuleCollider body = e.gameObject.AddComponent<CapsuleCollider>();
+		GameObject go = New(name);
+		EngineLoop.Prefab(go);
+		return go;
+	}
+
+	static Projectile ProjectilePrefab(string name)
+	{
+		Projectile p = Add<Projectile>(name);
+		p.gameObject.AddComponent<Rigidbody>().useGravity = false;
+		p.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+		p.GetComponent<SphereCollider>().radius = 0.1f;
+		return Prefab(p);
+	}
+
+	// An enemy of the type on the enemy layer: animator, network view, body, awake radius,
+	// seeker, and the events of its attack and death clips.
+	T Enemy<T>(string name, float awake = 4f) where T : EnemyController
+	{
+		T e = Add<T>(name);
+		GameObject go = e.gameObject;
+		go.layer = EnemyLayer;
+		go.AddComponent<Animator>();
+		go.AddComponent<PhotonView>();
+		go.AddComponent<Rigidbody>().useGravity = false;
+		go.AddComponent<Seeker>();
+		CapsuleCollider body = go.AddComponent<CapsuleCollider>();
 		body.center = new Vector3(0f, 0.5f, 0f);
 		body.radius = 0.3f;
 		body.height = 1f;
-		e._collider = body;
 		e.awakeCollider = Add<SphereCollider>("Awake", e.transform);
 		e.awakeCollider.isTrigger = true;
-		e.awakeCollider.radius = 4f;
+		e.awakeCollider.radius = awake;
+		e.awakeCollider.enabled = false;
 		e.tileMask = 1 << TileLayer;
-		Resources.Add(e.name, e.gameObject);
-		return Prefab(e);
+		e.rangedFirePoint = New("FirePoint", e.transform).transform;
+		e.rangedFirePoint.localPosition = new Vector3(0f, 0.5f, 0.4f);
+		go.AddComponent<ClipEvents>()
+			.On("Base Layer.Attack", 0f, "OnAttackStartEnd", 1).On("Base Layer.Attack", 0.3f, "DeployAttack", 0)
+			.On("Base Layer.Attack", 0.6f, "OnAttackStartEnd", 0).On("Base Layer.Death", 1f, "FinishedDeathAnimation");
+		enemyPrefabs[name] = e;
+		return e;
+	}
+
+	static void Swing(ClipEvents clips, string state, float spin)
+	{
+		clips.On(state, 0f, "OnAttackStartEnd", 1).On(state, 0.2f, "ToggleWeaponCollider", 1).On(state, 0.3f, "DeployAttack", 0)
+			.On(state, 0.6f, "OnAttackStartEnd", 0);
+		if (spin > 0f) clips.On(state, 0.1f, "StartHeavySpin", (int)spin).On(state, 0.5f, "StopHeavySpin");
+	}
+
+	static Collider Weapon(Component owner)
+	{
+		BoxCollider c = Add<BoxCollider>("Weapon", owner.transform);
+		c.isTrigger = true;
+		c.enabled = false;
+		return c;
+	}
+
+	void BuildEnemies()
+	{
+		Projectile bolt = ProjectilePrefab("Bolt");
+		EnemyController goblin = Enemy<EnemyController>("Goblin");
+
+		EC_Caster caster = Enemy<EC_Caster>("Caster");
+		caster.combatType = CombatType.Ranged;
+		caster.castObject = Thing("Cloud");
+		caster.localCastObject = Thing("CastFlash");
+		caster.anims_RangedAttacks = new[] { Hash("Base Layer.Bolt") };
+		caster.rangedProjectile = bolt;
+		caster.GetComponent<ClipEvents>().On("Base Layer.Cast", 0f, "OnSpecialAttack", 1).On("Base Layer.Cast", 0.5f, "OnSpecialAttackApex")
+			.On("Base Layer.Cast", 1f, "OnSpecialAttack", 0).On("Base Layer.Bolt", 0.3f, "DeployAttack", 1);
+
+		EC_Charger charger = Enemy<EC_Charger>("Charger", 7f);
+		charger.hitCollider = Weapon(charger);
+		charger.chargeCollisionMask = 1 << TileLayer;
+		charger.capsuleRadius = 0.15f;
+		charger.minChargeRange = 3f;
+		charger.maxChargeRange = 6f;
+		charger.GetComponent<ClipEvents>().On("Base Layer.ChargeBuildUp", 0.5f, "ToggleChargeMovement", 2)
+			.On("Base Layer.ChargeEnd", 0.5f, "ToggleChargeMovement", 0).On("Base Layer.ChargeConnect", 0.5f, "ToggleChargeMovement", 0);
+
+		EC_Heavy heavy = Enemy<EC_Heavy>("Heavy");
+		heavy.hitCollider = Weapon(heavy);
+		heavy.meleeAttackRange = 1.5f;
+		ClipEvents heavyClips = heavy.GetComponent<ClipEvents>();
+		Swing(heavyClips, "Attacks.Frontal Attack", 0f);
+		foreach (string side in new[] { "Left", "Right" })
+		{
+			Swing(heavyClips, "Attacks.90 " + side, 90f);
+			Swing(heavyClips, "Attacks.180 " + side, 180f);
+		}
+
+		EC_GolemMini mini = Enemy<EC_GolemMini>("MiniGolem");
+		GameObject rock = Thing("Rock");
+		mini.footRocks = mini.handRocks = mini.headRocks = mini.largeRocks = mini.mediumRocks = mini.smallRocks = new[] { rock };
+		Transform[] bones = new Transform[15];
+		for (int i = 0; i < 15; i++) bones[i] = New("Bone" + i, mini.transform).transform;
+		mini.armAtL = bones[0]; mini.armAtR = bones[1]; mini.chestAt = bones[2]; mini.footAtL = bones[3]; mini.footAtR = bones[4];
+		mini.forearmAtL = bones[5]; mini.forearmAtR = bones[6]; mini.handAtL = bones[7]; mini.handAtR = bones[8]; mini.headAt = bones[9];
+		mini.pelvisAt = bones[10]; mini.shinAtL = bones[11]; mini.shinAtR = bones[12]; mini.thighAtL = bones[13]; mini.thighAtR = bones[14];
+
+		EC_Golem golem = Enemy<EC_Golem>("Golem");
+		golem.hitColliders = new[] { Weapon(golem) };
+		golem.miniGolem = mini.gameObject;
+		golem.maxSpawnedEnemies = 3;
+		ClipEvents golemClips = golem.GetComponent<ClipEvents>().On("Base Layer.Summon", 0.5f, "OnSpecialAttackApex").On("Base Layer.Summon", 1f, "ResetIdle");
+		foreach (string attack in new[] { "Attacks.Attack 1", "Attacks.Attack 2", "Attacks.Stomp" }) Swing(golemClips, attack, 0f);
+
+		EC_SelfDestruct bomb = Enemy<EC_SelfDestruct>("Bomb");
+		bomb._skinRenderer = Add<SkinnedMeshRenderer>("Skin", bomb.transform);
+		bomb._skinRenderer.sharedMaterial = Mat("BombSkin");
+		bomb.explodePrefab = Thing("Explosion");
+
+		EC_Slug slug = Enemy<EC_Slug>("Slug");
+		slug.attackParticle = Add<ParticleSystem>("PoisonBurst", slug.transform);
+		slug.GetComponent<ClipEvents>().On("Base Layer.Explode", 0.8f, "FinishedDeathAnimation");
+
+		EC_Summoner summoner = Enemy<EC_Summoner>("Summoner", 6f);
+		summoner.enemyPrefab = goblin;
+		summoner.localSummoningEffect = Thing("SummonFlash");
+		summoner.targetSummoningEffect = Thing("SummonCircle");
+		summoner.maxSpawnedEnemies = 2;
+		summoner.meleeAttackRange = 1.5f;
+		summoner.rangedAttackRange = 10f;
+		summoner.anims_RangedAttacks = new[] { Hash("Base Layer.Bolt") };
+
+		EC_Teleporter teleporter = Enemy<EC_Teleporter>("Teleporter", 6f);
+		teleporter.combatType = CombatType.Ranged;
+		teleporter.rangedProjectile = bolt;
+		teleporter.anims_RangedAttacks = new[] { Hash("Base Layer.Shoot") };
+		teleporter.GetComponent<ClipEvents>().On("Base Layer.Shoot", 0.3f, "DeployAttack", 1);
+
+		foreach (EnemyController e in enemyPrefabs.Values)
+		{
+			Resources.Add(e.name, e.gameObject);
+			Prefab(e);
+		}
 	}
 
 	static EnemyMarker EnemyMarkerPrefab(string name, EnemyController enemy)
@@ -370,5 +504,55 @@ public class Scene
 		t._navpointVisuals = new[] { New("Blocked", t._navpoint), New("Open", t._navpoint) };
 		foreach (GameObject v in t._navpointVisuals) v.SetActive(false);
 		return Prefab(t);
+	}
+}
+
+/// <summary>
+/// Stands in for the events of the animation clips: when the Animator enters a state, the messages
+/// listed for that state are sent at their times, every clip counting as one second long.
+/// </summary>
+public class ClipEvents : MonoBehaviour
+{
+	[System.Serializable]
+	public class Event
+	{
+		public string state;
+		public float at;
+		public string message;
+		public int arg;
+		public bool hasArg;
+	}
+
+	public List<Event> events = new List<Event>();
+	int state;
+	float last = -1f;
+
+	public ClipEvents On(string state, float at, string message)
+	{
+		events.Add(new Event { state = state, at = at, message = message });
+		return this;
+	}
+
+	public ClipEvents On(string state, float at, string message, int arg)
+	{
+		events.Add(new Event { state = state, at = at, message = message, arg = arg, hasArg = true });
+		return this;
+	}
+
+	void LateUpdate()
+	{
+		AnimatorStateInfo info = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+		if (info.nameHash != state || info.normalizedTime < last)
+		{
+			state = info.nameHash;
+			last = -1f;
+		}
+		foreach (Event e in events.ToArray())
+		{
+			if (Animator.StringToHash(e.state) != state || e.at <= last || e.at > info.normalizedTime) continue;
+			if (e.hasArg) SendMessage(e.message, e.arg, SendMessageOptions.DontRequireReceiver);
+			else SendMessage(e.message, SendMessageOptions.DontRequireReceiver);
+		}
+		last = info.normalizedTime;
 	}
 }

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A player's character in the level.
+/// A player's character in the level. It joins the game's players when it comes into the scene,
+/// keeps track of the tile under it, and takes damage from enemies and from effects such as
+/// poison over their duration.
 /// </summary>
 public class CharController : MonoBehaviour
 {
@@ -13,26 +15,106 @@ public class CharController : MonoBehaviour
 	public RPGCharacter rpgCharacter;
 	public bool moving;
 	public bool inMenu;
+	public float health = 100f;
+	/// <summary>
+	/// The damage of one hit of its weapon.
+	/// </summary>
+	public float damage = 10f;
+	public LayerMask tileMask = -1;
 	public List<Effect> effects = new List<Effect>();
+	public int targetPickup = -1;
 
+	Vector3 lastPosition;
+
+	void Awake()
+	{
+		rpgCharacter.controller = this;
+		rpgCharacter.index = GM.theCharacters.Count;
+		GM.theCharacters.Add(rpgCharacter);
+		if (_pview.isMine && (GM.theCharacter == null || GM.theCharacter.controller == null))
+		{
+			GM.theCharacter = rpgCharacter;
+		}
+		lastPosition = _transform.position;
+	}
+
+	void OnDestroy()
+	{
+		GM.theCharacters.Remove(rpgCharacter);
+	}
+
+	void Update()
+	{
+		moving = _transform.position != lastPosition;
+		lastPosition = _transform.position;
+		RaycastHit hit;
+		if (Physics.Raycast(_transform.position + Vector3.up * 0.5f, Vector3.down, out hit, 2f, tileMask))
+		{
+			Tile t = hit.collider.GetComponent<Tile>();
+			if (t != null && t != currentTile)
+			{
+				currentTile = t;
+			}
+		}
+		for (int i = effects.Count - 1; i >= 0; i--)
+		{
+			float dt = Mathf.Min(Time.deltaTime, effects[i].duration);
+			effects[i].duration -= dt;
+			Hurt(effects[i].amount * dt);
+			if (effects[i].duration <= 0f)
+			{
+				effects.RemoveAt(i);
+			}
+		}
+	}
+
+	/// <summary>
+	/// An effect, such as poison, hurts the player by its amount each second of its duration.
+	/// </summary>
 	public void AddEffect(Effect effect)
 	{
 		effects.Add(effect);
 	}
 
+	/// <summary>
+	/// An impulse on the player's rigidbody along the direction.
+	/// </summary>
 	public void KnockbackCharacter(Vector3 direction, float force)
 	{
+		Rigidbody body = GetComponent<Rigidbody>();
+		if (body != null)
+		{
+			body.AddForce(direction.normalized * force, ForceMode.Impulse);
+		}
 	}
 
 	public void DamageCharacter(float amount, EnemyController attacker, int type = 0)
 	{
+		Hurt(amount);
 	}
 
+	void Hurt(float amount)
+	{
+		if (health <= 0f)
+		{
+			return;
+		}
+		health -= amount;
+	}
+
+	/// <summary>
+	/// The player's hit on the dragon.
+	/// </summary>
 	public void TriggerDragonDamage(float multiplier = 1f)
 	{
+		if (DragonController.inst != null)
+		{
+			DragonController.inst.DamageUnit(damage * multiplier, this);
+		}
 	}
 
 	public void SetTargetPickup(int placement)
 	{
+		targetPickup = placement;
 	}
 }

@@ -1,6 +1,9 @@
+using System;
+
 /// <summary>
 /// A player's character: its index, name, camera and controller in the scene.
 /// </summary>
+[Serializable]
 public class RPGCharacter
 {
 	public int index;

@@ -106,7 +106,7 @@ public class MarkerTests : EngineTest
 			object[] data = e.GetComponent<PhotonView>().instantiationData;
 			Assert.Equal((e.parentMarker.arrayIndex, false), ((int)data[0], (bool)data[2]));
 			Assert.InRange((int)data[1], -2, 1);
-			Assert.StartsWith("Goblin", e.name);
+			Assert.Contains(e.name.Replace("(Clone)", ""), scene.enemyPrefabs.Keys);
 		}
 		Assert.False(goblin.visual.activeSelf);
 		Assert.Equal(spikes.posClosed, spikes._transform.localPosition);
@@ -253,6 +253,7 @@ public class MarkerTests : EngineTest
 		CharController player = Player(grid[2, 2]._centerTop);
 		EngineLoop.Tick();
 		Effect effect = player.effects.Single();
-		Assert.Equal((3f, EffectType.Poison, poison.damage), (effect.duration, effect.type, effect.amount));
+		Assert.Equal((EffectType.Poison, poison.damage), (effect.type, effect.amount));
+		Assert.InRange(effect.duration, 2.9f, 3f);
 	}
 }

@@ -34,10 +34,11 @@ namespace UnityEngine
 			for (int i = 0; i < frames; i++) Frame();
 		}
 
-		/// <summary>Destroys every object, without messages, and sets time back to zero.</summary>
+		/// <summary>Destroys every object, as unloading a scene does, and sets time back to zero.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToArray()) MarkDestroyed(go);
+			foreach (GameObject go in objects.ToArray())
+				if (go.transform.parent == null) DestroyNow(go, true);
 			objects.Clear();
 			behaviours.Clear();
 			colliders.Clear();

@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics: queries against the enabled colliders of active objects, taken as
-// world-space boxes and spheres; a step that moves rigidbodies by their velocity and sends the
-// trigger and collision enter messages. No solver. Not Unity.
+// world-space boxes and spheres; a step that moves rigidbodies by their velocity (slowed by their
+// drag) and sends the trigger and collision enter messages. No gravity, no solver. Not Unity.
 using System;
 using System.Collections.Generic;
 
@@ -132,6 +132,7 @@ namespace UnityEngine
 		public bool useGravity = true;
 		public bool isKinematic;
 		public float mass = 1f;
+		public float drag;
 		public CollisionDetectionMode collisionDetectionMode;
 
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
@@ -274,7 +275,10 @@ namespace UnityEngine
 		{
 			foreach (Rigidbody rb in EngineLoop.bodies.ToArray())
 				if (!rb.isKinematic && !rb.destroyed && rb.gameObject.activeInHierarchy && rb.velocity != Vector3.zero)
+				{
 					rb.transform.position += rb.velocity * Time.fixedDeltaTime;
+					rb.velocity *= Mathf.Clamp01(1f - rb.drag * Time.fixedDeltaTime);
+				}
 			Collider[] all = EngineLoop.colliders.FindAll(c => c.Live).ToArray();
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
 			List<(Collider, Collider)> entered = new List<(Collider, Collider)>();

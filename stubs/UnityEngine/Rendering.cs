@@ -334,14 +334,24 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		public int nameHash { get; internal set; }
+		/// <summary>Seconds since the state was entered: every clip counts as one second long.</summary>
+		public float normalizedTime { get; internal set; }
 		public bool IsName(string name) { return Animator.StringToHash(name) == nameHash; }
 	}
 
-	/// <summary>Keeps parameters and the current state; a state is entered at once (no transitions).</summary>
+	/// <summary>Keeps parameters and the current state; a state is entered at once (no transitions),
+	/// and entering it again restarts it.</summary>
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-		int state;
+		int _state;
+		float enteredAt;
+
+		int state
+		{
+			get { return _state; }
+			set { _state = value; enteredAt = Time.time; }
+		}
 
 		/// <summary>A fixed hash of the name (FNV-1a).</summary>
 		public static int StringToHash(string name)
@@ -357,7 +367,10 @@ namespace UnityEngine
 		public void CrossFade(int stateNameHash, float transitionDuration) { state = stateNameHash; }
 		public void CrossFade(int stateNameHash, float transitionDuration, int layer, float normalizedTime) { state = stateNameHash; }
 		public bool IsInTransition(int layerIndex) { return false; }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { nameHash = state }; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo { nameHash = _state, normalizedTime = Time.time - enteredAt };
+		}
 
 		T Get<T>(int id)
 		{
