@@ -71,9 +71,30 @@ public static class Program
 			EnemyManager.inst.enemyMarkers.Count, EnemyMarker.enemyCost, goblin.id);
 		LevelManager.inst.SetEditMode(EditModes.Test);
 		EngineLoop.Tick(5);
-		foreach (EnemyController e in UnityEngine.Object.FindObjectsOfType<EnemyController>())
-			Console.WriteLine("spawned {0} at {1} from marker {2}, level offset {3}", e.name, e.transform.position, e.parentMarker.name, e.levelOffset);
+		EnemyController enemy = UnityEngine.Object.FindObjectsOfType<EnemyController>().Single();
+		Console.WriteLine("spawned {0} at {1} from marker {2}, level offset {3}", enemy.name, enemy.transform.position, enemy.parentMarker.name, enemy.levelOffset);
 		Console.WriteLine("goblin marker visual shown: {0}", goblin.visual.activeSelf);
+
+		Console.WriteLine("== A player walks in from the spawn");
+		CharController player = (CharController)UnityEngine.Object.Instantiate(scene.playerPrefab, tiles[0]._centerTop, Quaternion.identity);
+		EnemyStates seen = enemy.CurrentAIState;
+		for (int frame = 0; frame < 600 && enemy != null; frame++)
+		{
+			if (player.transform.position.x < 1.5f)
+				player.transform.position += new Vector3(1f, 0f, 1f) * (Time.deltaTime * 1.5f);
+			EngineLoop.Tick();
+			if (enemy.CurrentAIState != seen)
+			{
+				seen = enemy.CurrentAIState;
+				Console.WriteLine("{0:0.00} s: enemy {1}, {2:0.0} from the player, player health {3}, on {4}", Time.time, seen, enemy.rangeFromTarget, player.health, player.currentTile.name);
+			}
+			if (frame == 400)
+			{
+				Console.WriteLine("{0:0.00} s: player health {1}; the player's sword strikes", Time.time, player.health);
+				enemy.DamageUnit(100f, player);
+			}
+		}
+		Console.WriteLine("enemy body removed: {0}", enemy == null);
 		LevelManager.inst.SetEditMode(EditModes.Craft);
 		EngineLoop.Tick();
 		Console.WriteLine("back to craft: enemies {0}, goblin marker visual shown: {1}", UnityEngine.Object.FindObjectsOfType<EnemyController>().Length, goblin.visual.activeSelf);

@@ -10,7 +10,11 @@ using Xunit;
 /// </summary>
 public abstract class EngineTest
 {
-	protected EngineTest() { EngineLoop.Reset(); }
+	protected EngineTest()
+	{
+		EngineLoop.Reset();
+		UnityEngine.Random.InitState(7);
+	}
 
 	/// <summary>A component on a new object, its fields set before Awake, as a scene would.</summary>
 	protected static T Make<T>(Action<T> setup = null, string name = null) where T : Component
