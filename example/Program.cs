@@ -98,5 +98,31 @@ public static class Program
 		LevelManager.inst.SetEditMode(EditModes.Craft);
 		EngineLoop.Tick();
 		Console.WriteLine("back to craft: enemies {0}, goblin marker visual shown: {1}", UnityEngine.Object.FindObjectsOfType<EnemyController>().Length, goblin.visual.activeSelf);
+	
+		Console.WriteLine("== The dragon encounter");
+		GM.s.dragonTickets = 1;
+		scene = Scene.LoadDragon();
+		DragonController dragon = scene.dragon;
+		CharController hero = (CharController)UnityEngine.Object.Instantiate(scene.playerPrefab, new Vector3(0f, 0f, -10f), Quaternion.identity);
+		dragon.BeginDragonEncounter();
+		BoxCollider sword = hero.GetComponentInChildren<BoxCollider>();
+		string[] states = { "Idle", "Back Idle", "Fly", "Breathe Fireball", "Breathe Fire Long", "Breathe Fire", "Breathe Fire Pan",
+			"Turn90 Left", "Turn90 Right", "Tail Swipe Left", "Tail Swipe Right", "Tail Slam" };
+		string shown = "";
+		for (int frame = 0; frame < 1200; frame++)
+		{
+			if (frame == 600) hero.transform.position = new Vector3(1f, 0f, 6f);
+			sword.enabled = frame % 120 == 60;
+			sword.transform.position = dragon.transform.position;
+			EngineLoop.Tick();
+			string now = states.FirstOrDefault(n => dragon._animator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer." + n)) ?? "?";
+			if (now != shown)
+			{
+				shown = now;
+				Console.WriteLine("{0,5:0.00} s: dragon {1,-14} {2,-17} player health {3,4:0}", Time.time, dragon.state, now, hero.health);
+			}
+		}
+		Console.WriteLine("HUD: damage dealt {0}, time survived {1}; dragon health {2}; tickets left {3}",
+			scene.dragonDisplay.damageLabel.text, scene.dragonDisplay.timeLabel.text, dragon.Health, GM.s.dragonTickets);
 	}
 }

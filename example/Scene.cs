@@ -10,6 +10,8 @@ public class Scene
 {
 	public const int TileLayer = 8;
 	public const int EnemyLayer = 9;
+	public const int DragonSenseLayer = 10;
+	public const int PlayerWeaponLayer = 11;
 
 	public GM gm;
 	public LevelManager level;
@@ -31,6 +33,9 @@ public class Scene
 	public TileMask maskPrefab;
 	public CharController playerPrefab;
 	public readonly Dictionary<string, EnemyController> enemyPrefabs = new Dictionary<string, EnemyController>();
+	public DragonController dragon;
+	public UIDragonDisplay dragonDisplay;
+	public PoolManager pool;
 
 	/// <summary>
 	/// A new scene: everything before is destroyed.
@@ -40,8 +45,21 @@ public class Scene
 		EngineLoop.Reset();
 		LayerMask.names[TileLayer] = "Tile";
 		LayerMask.names[EnemyLayer] = "EnemyUnit";
+		LayerMask.names[DragonSenseLayer] = "DragonSense";
+		LayerMask.names[PlayerWeaponLayer] = "PlayerWeapon";
 		Scene s = new Scene();
 		s.Build();
+		return s;
+	}
+
+	/// <summary>
+	/// A new scene with the dragon's arena: the dragon at the origin, its HUD and the players'
+	/// panels.
+	/// </summary>
+	public static Scene LoadDragon()
+	{
+		Scene s = Load();
+		s.BuildDragon();
 		return s;
 	}
 
@@ -262,6 +280,7 @@ public class Scene
 
 		playerPrefab = Add<CharController>("Player");
 		playerPrefab._transform = playerPrefab.transform;
+		playerPrefab.rpgCharacter.name = "Hero";
 		playerPrefab._pview = playerPrefab.gameObject.AddComponent<PhotonView>();
 		playerPrefab.gameObject.AddComponent<Rigidbody>().useGravity = false;
 		CapsuleCollider body = playerPrefab.gameObject.AddComponent<CapsuleCollider>();
@@ -273,6 +292,7 @@ public class Scene
 		playerPrefab.GetComponent<Rigidbody>().drag = 8f;
 		BoxCollider sword = Add<BoxCollider>("Sword", playerPrefab.transform);
 		sword.tag = "PlayerWeapon";
+		sword.gameObject.layer = PlayerWeaponLayer;
 		sword.isTrigger = true;
 		sword.enabled = false;
 		Prefab(playerPrefab);
@@ -295,6 +315,100 @@ public class Scene
 		waterScroll._material = Mat("Water");
 		waterScroll.properties = new[] { "_MainTex" };
 		Activate(waterScroll);
+	}
+
+	// A panel whose contents stand under a root that starts hidden.
+	static T Panel<T>(System.Action<T, GameObject> setRoot) where T : Component
+	{
+		T panel = Add<T>(typeof(T).Name);
+		GameObject root = New("Root", panel.transform);
+		root.SetActive(false);
+		setRoot(panel, root);
+		return Activate(panel);
+	}
+
+	void BuildDragon()
+	{
+		Physics.IgnoreLayerCollision(DragonSenseLayer, PlayerWeaponLayer);
+		Activate(Add<MusicManager>("Music"));
+		Panel<UIDragonComplete>((p, r) => p.root = r);
+		Panel<UIPanelPlayerDeath>((p, r) => p.root = r);
+		Panel<UIPanelPlayerStatsDetails>((p, r) => p.root = r);
+		Panel<UISecondaryAttack>((p, r) => p.root = r);
+		dragonDisplay = Add<UIDragonDisplay>("DragonDisplay");
+		dragonDisplay._root = New("Root", dragonDisplay.transform);
+		dragonDisplay.damageLabel = Add<UILabel>("Damage", dragonDisplay._root.transform);
+		dragonDisplay.timeLabel = Add<UILabel>("Time", dragonDisplay._root.transform);
+		Activate(dragonDisplay);
+
+		Blood blood = Add<Blood>("Blood");
+		blood._transform = blood.transform;
+		blood.particleBits = new[] { Add<ParticleSystem>("Bits", blood.transform) };
+		pool = Add<PoolManager>("Pool");
+		pool.bloodPrefab = Prefab(blood);
+		Activate(pool);
+
+		dragon = Add<DragonController>("Dragon");
+		GameObject d = dragon.gameObject;
+		d.transform.position = new Vector3(0f, 1.5f, 0f);
+		d.transform.eulerAngles = new Vector3(0f, 180f, 0f);
+		d.AddComponent<Animator>().Play(Hash("Base Layer.Idle"));
+		d.AddComponent<Rigidbody>().isKinematic = true;
+		BoxCollider body = d.AddComponent<BoxCollider>();
+		body.size = new Vector3(3f, 3f, 6f);
+		SphereCollider sense = Add<SphereCollider>("Sense", d.transform);
+		sense.isTrigger = true;
+		sense.radius = 12f;
+		sense.gameObject.layer = DragonSenseLayer;
+		dragon._skinRenderer = Add<SkinnedMeshRenderer>("Skin", d.transform);
+		dragon._skinRenderer.sharedMaterial = Mat("Scales");
+		dragon._skinRenderer.sharedMaterial.color = Color.green;
+		dragon.tailColliders = new CapsuleCollider[2];
+		for (int i = 0; i < 2; i++)
+		{
+			dragon.tailColliders[i] = Add<CapsuleCollider>("Tail" + i, d.transform);
+			dragon.tailColliders[i].transform.localPosition = new Vector3(0f, 0f, -3.5f - i);
+			dragon.tailColliders[i].radius = 0.5f;
+		}
+		dragon.fireLight = Add<Light>("FireLight", d.transform);
+		dragon.fireLight.intensity = 0f;
+		dragon.fireBreathExand = Add<ParticleSystem>("FireExpand", d.transform);
+		dragon.fireBreath = new[] { Add<ParticleSystem>("Fire0", d.transform), Add<ParticleSystem>("Fire1", d.transform) };
+		dragon.groundSlamParticle = Add<ParticleSystem>("Slam", d.transform);
+		string[] points = { "ProjectileOrigin", "FireMover", "TailSlamTarget", "NumberPopUp", "TailAimer", "HeadAimer", "NeckAimer", "Pointer" };
+		Transform[] t = new Transform[points.Length];
+		for (int i = 0; i < points.Length; i++) t[i] = New(points[i], d.transform).transform;
+		t[0].localPosition = new Vector3(0f, 1f, 3f);
+		t[2].localPosition = new Vector3(0f, -1.5f, -5f);
+		dragon.projectileOriginPoint = t[0]; dragon.fireMover = t[1]; dragon.tailSlamTarget = t[2]; dragon.numberPopUpPos = t[3];
+		dragon.tailAimer = t[4]; dragon.headAimer = t[5]; dragon.neckAimer = t[6]; dragon.pointer = t[7];
+		Projectile fireball = ProjectilePrefab("Fireball");
+		dragon.fireballPrefab = fireball;
+		dragon.damageNumberPrefab = enemies.multiplierPrefab;
+
+		const string idle = "Base Layer.Idle", back = "Base Layer.Back Idle", fly = "Base Layer.Fly", slam = "Base Layer.Tail Slam";
+		ClipEvents clips = d.AddComponent<ClipEvents>()
+			.On(idle, 0f, "ToggleBreatheFire", 0).On(idle, 0f, "ToggleTailDamage", 0)
+			.When(idle, "Flying", fly).When(back, "Flying", fly).When(idle, "DangerIdle", back).When(back, "DangerIdle", idle, false, true)
+			.When(fly, "Flying", idle, false, true).On(fly, 0.5f, "PushCharacter").Go(fly, 1f, fly)
+			.When(idle, "BreatheFireball", "Base Layer.Breathe Fireball", true).On("Base Layer.Breathe Fireball", 0.5f, "LaunchFireball")
+			.Go("Base Layer.Breathe Fireball", 1f, idle)
+			.When(idle, "BreatheFireLong", "Base Layer.Breathe Fire Long").On("Base Layer.Breathe Fire Long", 0.2f, "ToggleBreatheFire", 1)
+			.When("Base Layer.Breathe Fire Long", "BreatheFireLong", idle, false, true)
+			.On(slam, 0.4f, "OnTailSlam").Go(slam, 1f, idle);
+		foreach (string breath in new[] { "BreatheFire", "BreatheFirePan" })
+		{
+			string state = breath == "BreatheFire" ? "Base Layer.Breathe Fire" : "Base Layer.Breathe Fire Pan";
+			clips.When(idle, breath, state, true).On(state, 0f, "ToggleHeadRestriction", 1).On(state, 0.2f, "ToggleBreatheFire", 1)
+				.On(state, 0.9f, "ToggleHeadRestriction", 0).Go(state, 1f, idle);
+		}
+		foreach (string side in new[] { "Left", "Right" })
+		{
+			string turn = "Base Layer.Turn90 " + side, swipe = "Base Layer.Tail Swipe " + side;
+			clips.On(turn, 0.1f, "StartRotation").When(turn, "UseTailSwipe", swipe, false, false, 1f).Go(turn, 1f, idle)
+				.On(swipe, 0.2f, "ToggleTailDamage", 1).On(swipe, 0.6f, "UpdateTailSwipeCount");
+		}
+		Activate(dragon);
 	}
 
 	static T MarkerPrefab<T>(T m, MarkerType type) where T : Marker
@@ -523,7 +637,23 @@ public class ClipEvents : MonoBehaviour
 		public bool hasArg;
 	}
 
+	/// <summary>
+	/// A transition of the animator controller: from a state to another at the clip's time, or
+	/// when a parameter is set (a trigger is used up) or cleared.
+	/// </summary>
+	[System.Serializable]
+	public class Rule
+	{
+		public string from;
+		public string to;
+		public float at = -1f;
+		public string parameter;
+		public bool trigger;
+		public bool whenFalse;
+	}
+
 	public List<Event> events = new List<Event>();
+	public List<Rule> rules = new List<Rule>();
 	int state;
 	float last = -1f;
 
@@ -539,9 +669,22 @@ public class ClipEvents : MonoBehaviour
 		return this;
 	}
 
+	public ClipEvents Go(string from, float at, string to)
+	{
+		rules.Add(new Rule { from = from, at = at, to = to });
+		return this;
+	}
+
+	public ClipEvents When(string from, string parameter, string to, bool trigger = false, bool whenFalse = false, float at = -1f)
+	{
+		rules.Add(new Rule { from = from, parameter = parameter, to = to, trigger = trigger, whenFalse = whenFalse, at = at });
+		return this;
+	}
+
 	void LateUpdate()
 	{
-		AnimatorStateInfo info = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+		Animator animator = GetComponent<Animator>();
+		AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
 		if (info.nameHash != state || info.normalizedTime < last)
 		{
 			state = info.nameHash;
@@ -554,5 +697,14 @@ public class ClipEvents : MonoBehaviour
 			else SendMessage(e.message, SendMessageOptions.DontRequireReceiver);
 		}
 		last = info.normalizedTime;
+		if (animator.GetCurrentAnimatorStateInfo(0).nameHash != state) return;
+		foreach (Rule r in rules)
+		{
+			int p = string.IsNullOrEmpty(r.parameter) ? 0 : Animator.StringToHash(r.parameter);
+			if (Animator.StringToHash(r.from) != state || (r.at >= 0f && info.normalizedTime < r.at) || (p != 0 && animator.GetBool(p) == r.whenFalse)) continue;
+			if (r.trigger) animator.ResetTrigger(p);
+			animator.Play(Animator.StringToHash(r.to));
+			return;
+		}
 	}
 }

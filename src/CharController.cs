@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// A player's character in the level. It joins the game's players when it comes into the scene,
-/// keeps track of the tile under it, and takes damage from enemies and from effects such as
-/// poison over their duration.
+/// keeps track of the tile under it, and takes damage from enemies, from effects such as poison
+/// over their duration, and from the dragon's breath and tail; killed in the dragon's fight, it is
+/// handed to the dragon.
 /// </summary>
 public class CharController : MonoBehaviour
 {
@@ -20,6 +21,8 @@ public class CharController : MonoBehaviour
 	/// The damage of one hit of its weapon.
 	/// </summary>
 	public float damage = 10f;
+	public float dragonBreathDamage = 5f;
+	public float dragonTailDamage = 20f;
 	public LayerMask tileMask = -1;
 	public List<Effect> effects = new List<Effect>();
 	public int targetPickup = -1;
@@ -100,6 +103,34 @@ public class CharController : MonoBehaviour
 			return;
 		}
 		health -= amount;
+		if (health <= 0f && DragonController.inst != null)
+		{
+			DragonController.inst.OnPlayerKilled(this);
+			UIPanelPlayerDeath.inst.Toggle(true);
+		}
+	}
+
+	/// <summary>
+	/// The dragon's fire breath.
+	/// </summary>
+	void OnParticleCollision(GameObject other)
+	{
+		if (other.transform.root.GetComponent<DragonController>() != null)
+		{
+			Hurt(dragonBreathDamage);
+		}
+	}
+
+	/// <summary>
+	/// The dragon's tail, while it swipes.
+	/// </summary>
+	void OnCollisionEnter(Collision collision)
+	{
+		DragonController dragon = DragonController.inst;
+		if (dragon != null && dragon.attackingTail && System.Array.IndexOf(dragon.tailColliders, collision.collider) >= 0)
+		{
+			Hurt(dragonTailDamage);
+		}
 	}
 
 	/// <summary>

@@ -679,7 +679,7 @@ public class DragonController : MonoBehaviour
 			{
 				if (attack.characterOwner != null && attack.characterOwner._pview.isMine)
 				{
-					controller.TriggerDragonDamage(0.8f);
+					attack.characterOwner.TriggerDragonDamage(0.8f);
 
 					particleDamageTick = Time.time + minParticleDamageFrequency;
 				}

@@ -1,11 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Music playback.
+/// Music playback: the intensity of the music playing (2 for the dragon fight).
 /// </summary>
 public class MusicManager : MonoBehaviour
 {
 	public static MusicManager inst;
+
+	public int intensity;
 
 	void Awake()
 	{
@@ -14,5 +16,6 @@ public class MusicManager : MonoBehaviour
 
 	public void SwitchIntensity(int level)
 	{
+		intensity = level;
 	}
 }

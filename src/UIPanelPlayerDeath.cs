@@ -7,6 +7,8 @@ public class UIPanelPlayerDeath : MonoBehaviour
 {
 	public static UIPanelPlayerDeath inst;
 
+	public GameObject root;
+
 	void Awake()
 	{
 		inst = this;
@@ -14,5 +16,6 @@ public class UIPanelPlayerDeath : MonoBehaviour
 
 	public void Toggle(bool state)
 	{
+		root.SetActive(state);
 	}
 }

@@ -47,6 +47,7 @@ namespace UnityEngine
 			invokes.Clear();
 			destroys.Clear();
 			Physics.touching.Clear();
+			Array.Clear(Physics.ignored, 0, Physics.ignored.Length);
 			Resources.assets.Clear();
 			Input.Clear();
 			Time.frames = 0;

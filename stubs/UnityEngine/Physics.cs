@@ -152,6 +152,13 @@ namespace UnityEngine
 		public static Vector3 gravity { get { return new Vector3(0f, -9.81f, 0f); } }
 
 		internal static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+		internal static readonly bool[] ignored = new bool[32 * 32];
+
+		/// <summary>Colliders of the two layers no longer touch in the physics step.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			ignored[layer1 * 32 + layer2] = ignored[layer2 * 32 + layer1] = ignore;
+		}
 
 		static bool InMask(Collider c, int layerMask) { return c.Live && (layerMask & (1 << c.gameObject.layer)) != 0; }
 
@@ -288,7 +295,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < all.Length; j++)
 				{
 					Rigidbody rb = all[j].attachedRigidbody;
-					if ((ra == null && rb == null) || ra == rb || !Overlap(all[i], all[j])) continue;
+					if ((ra == null && rb == null) || ra == rb || ignored[all[i].gameObject.layer * 32 + all[j].gameObject.layer] || !Overlap(all[i], all[j])) continue;
 					(Collider, Collider) pair = (all[i], all[j]);
 					now.Add(pair);
 					if (!touching.Contains(pair)) entered.Add(pair);
