@@ -280,7 +280,7 @@ public class Scene
 
 		playerPrefab = Add<CharController>("Player");
 		playerPrefab._transform = playerPrefab.transform;
-		playerPrefab.rpgCharacter.name = "Hero";
+		playerPrefab.rpgCharacter = new RPGCharacter { name = "Hero" };
 		playerPrefab._pview = playerPrefab.gameObject.AddComponent<PhotonView>();
 		playerPrefab.gameObject.AddComponent<Rigidbody>().useGravity = false;
 		CapsuleCollider body = playerPrefab.gameObject.AddComponent<CapsuleCollider>();
