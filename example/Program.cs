@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
+using System.Threading;
+using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
 /// <summary>
@@ -124,5 +129,47 @@ public static class Program
 		}
 		Console.WriteLine("HUD: damage dealt {0}, time survived {1}; dragon health {2}; tickets left {3}",
 			scene.dragonDisplay.damageLabel.text, scene.dragonDisplay.timeLabel.text, dragon.Health, GM.s.dragonTickets);
+	
+		Console.WriteLine("== The world map, with a rating sent to the game's server");
+		using (LevelsServer server = LevelsServer.Start())
+		{
+			Environment.SetEnvironmentVariable("HTTP_PROXY", server.Url);
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-example-" + Guid.NewGuid().ToString("N"));
+			Adventure lava = new Adventure { id = "lava", name = "Lava Pit", creator = "Ann", creatorid = "C1", complete = 1, diff = 2, reported = -1 };
+			server.mapImages["lava"] = new Texture2D(16, 16).EncodeToPNG();
+			List<MapEntry> entries = new List<MapEntry>();
+			for (int x = 0; x < 4; x++)
+				for (int y = 0; y < 3; y++)
+					entries.Add(new MapEntry { px = x, py = y, t = x == 1 && y == 1 ? 0 : x == 3 && y == 1 ? 2 : 1, a = x == 2 && y == 1 ? "lava" : "" });
+			WriteJson(string.Format("{0}_MapAdventures.json", GM.identifier), new List<Adventure> { lava });
+			WriteJson(string.Format("{0}_Ratings.json", GM.identifier), new List<AdventureRatings> { new AdventureRatings { id = "lava" } });
+			StringBuilder progress = new StringBuilder();
+			new JsonWriter(progress).Write(entries);
+			FileIO.SaveData(string.Format("{0}_Progress.bytes", GM.identifier), ZipHelper.CompressString(progress.ToString()));
+
+			scene = Scene.LoadMap();
+			EngineLoop.Tick(3);
+			foreach (MapMarker m in scene.map.GetComponentsInChildren<MapMarker>(true))
+				Console.WriteLine("map tile {0} {1,-6} {2}", m.name, m.entry.t == 0 ? "home" : m.entry.t == 2 ? "water" : m.entry.a.Length > 0 ? "quest" : "button",
+					m.entry.a.Length > 0 ? string.Format("\"{0}\" by {1}, completed {2}", m.nameLabel.text, m.creatorLabel.text, m.adventureComplete) : "");
+			Adventure rated = AdventureManager.inst.adventuresMap[0];
+			rated.SetLevelRating(1);
+			AdventureRatings rating = AdventureManager.inst.ratings[0];
+			for (int i = 0; i < 300 && (rating.likes == 0 || !File.Exists(Path.Combine(Application.persistentDataPath, "m_lava.png"))); i++)
+			{
+				EngineLoop.Tick();
+				Thread.Sleep(5);
+			}
+			Console.WriteLine("rating sent: likes {0}, dislikes {1}; the map image came from the server: {2}", rating.likes, rating.dislikes,
+				scene.map.GetAdventureMapImage("lava").width == 16);
+			Directory.Delete(Application.persistentDataPath, true);
+		}
+	}
+
+	static void WriteJson(string file, object value)
+	{
+		StringBuilder sb = new StringBuilder();
+		new JsonWriter(sb).Write(value);
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, file), sb.ToString());
 	}
 }

@@ -33,6 +33,7 @@ public class Scene
 	public TileMask maskPrefab;
 	public CharController playerPrefab;
 	public readonly Dictionary<string, EnemyController> enemyPrefabs = new Dictionary<string, EnemyController>();
+	public MapManager map;
 	public DragonController dragon;
 	public UIDragonDisplay dragonDisplay;
 	public PoolManager pool;
@@ -60,6 +61,17 @@ public class Scene
 	{
 		Scene s = Load();
 		s.BuildDragon();
+		return s;
+	}
+
+	/// <summary>
+	/// A new scene with the world map, which builds itself from the saved progress on its first
+	/// frame.
+	/// </summary>
+	public static Scene LoadMap()
+	{
+		Scene s = Load();
+		s.BuildMap();
 		return s;
 	}
 
@@ -315,6 +327,41 @@ public class Scene
 		waterScroll._material = Mat("Water");
 		waterScroll.properties = new[] { "_MainTex" };
 		Activate(waterScroll);
+	}
+
+	void BuildMap()
+	{
+		map = Add<MapManager>("Map");
+		map._rootLand = New("Land", map.transform).transform;
+		map._rootWater = New("Water", map.transform).transform;
+		map.mapHeightmap = new Texture2D(5, 4);
+		for (int x = 0; x < 5; x++)
+			for (int y = 0; y < 4; y++)
+				map.mapHeightmap.SetPixel(x, y, new Color(0.5f, 0.4f, 0.2f));
+		map.mapHeightmap.SetPixel(2, 1, new Color(0.1f, 0.9f, 0.1f));
+		map.homeIcon = new Texture2D(8, 8) { name = "Home" };
+		map.bustedMapImage = new Texture2D(2, 2) { name = "Busted" };
+		map.prefabLand = MapTile("MapLand");
+		map.prefabWater = MapTile("MapWater");
+		map.prefabEmpty = MapTile("MapEmpty");
+		map.mapInfo = Activate(Add<UIMapInfo>("MapInfo"));
+		map.mapInfoGO = map.mapInfo.gameObject;
+		Activate(map);
+	}
+
+	static Transform MapTile(string name)
+	{
+		MapMarker m = Add<MapMarker>(name);
+		m.gameObject.AddComponent<BoxCollider>().size = new Vector3(9f, 1f, 9f);
+		m.picture = Add<MeshRenderer>("Picture", m.transform);
+		m.picture.sharedMaterial = Mat(name);
+		m.nameLabel = Add<UILabel>("Name", m.transform);
+		m.creatorLabel = Add<UILabel>("Creator", m.transform);
+		m.completeIcon = New("Complete", m.transform);
+		m.newIcon = New("New", m.transform);
+		m.hover = New("Hover", m.transform);
+		foreach (GameObject icon in new[] { m.completeIcon, m.newIcon, m.hover }) icon.SetActive(false);
+		return Prefab(m).transform;
 	}
 
 	// A panel whose contents stand under a root that starts hidden.

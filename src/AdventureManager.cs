@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
 /// <summary>
@@ -26,7 +28,24 @@ public class AdventureManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Reads the world map's adventures and the player's ratings, kept as JSON in the profile's
+	/// files "identifier_MapAdventures.json" and "identifier_Ratings.json".
+	/// </summary>
 	public void Load_MapAdventures()
 	{
+		adventuresMap = Read<List<Adventure>>("MapAdventures") ?? new List<Adventure>();
+		ratings = Read<List<AdventureRatings>>("Ratings") ?? new List<AdventureRatings>();
+	}
+
+	static T Read<T>(string name) where T : class
+	{
+		string path = string.Format("{0}_{1}.json", GM.identifier, name);
+		if (!FileIO.DataExists(path))
+		{
+			return null;
+		}
+		string json = File.ReadAllText(Path.Combine(Application.persistentDataPath, path));
+		return (T)new JsonReader(json, new JsonReaderSettings()).Deserialize(typeof(T));
 	}
 }
