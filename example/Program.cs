@@ -85,8 +85,8 @@ public static class Program
 		EnemyStates seen = enemy.CurrentAIState;
 		for (int frame = 0; frame < 600 && enemy != null; frame++)
 		{
-			if (player.transform.position.x < 1.5f)
-				player.transform.position += new Vector3(1f, 0f, 1f) * (Time.deltaTime * 1.5f);
+			if (player.transform.position.x < 2f)
+				player.transform.position += Vector3.right * (Time.deltaTime * 1.5f);
 			EngineLoop.Tick();
 			if (enemy.CurrentAIState != seen)
 			{
@@ -103,6 +103,17 @@ public static class Program
 		LevelManager.inst.SetEditMode(EditModes.Craft);
 		EngineLoop.Tick();
 		Console.WriteLine("back to craft: enemies {0}, goblin marker visual shown: {1}", UnityEngine.Object.FindObjectsOfType<EnemyController>().Length, goblin.visual.activeSelf);
+
+		Console.WriteLine("== The recorded test play, shown on the level");
+		RPG.Playthrough recorded = AnalyticsManager.analytics.GetNewestPlaythrough(AdventureManager.inst.currentAdventure.id);
+		foreach (RPG.Playbit bit in recorded.bits)
+			Console.WriteLine("step: player {0} {1,-8} on tile {2,2} at {3:0.0} s", bit.p, (Key)bit.k, bit.tid, bit.t / 10f);
+		AnalyticsManager.inst.ShowAnalyticsForLevel();
+		foreach (AnalyticsPopup popup in UnityEngine.Object.FindObjectsOfType<AnalyticsPopup>())
+			Console.WriteLine("popup \"{0}\" at {1}", popup.label.text, popup.transform.position);
+		AnalyticsManager.inst.AdjustPlaythrough(TileNavigation.Right);
+		Console.WriteLine("indicator on the second step: {0}", LevelManager.inst.indicator.position);
+		AnalyticsManager.inst.CloseView();
 	
 		Console.WriteLine("== The dragon encounter");
 		GM.s.dragonTickets = 1;

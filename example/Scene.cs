@@ -153,7 +153,18 @@ public class Scene
 		level = Add<LevelManager>("LevelManager");
 		level.sculptHeight = 1f;
 		level.selectionMaskCraft = 1 << TileLayer;
+		level.indicator = New("Indicator", level.transform).transform;
 		Activate(level);
+
+		AnalyticsManager analytics = Add<AnalyticsManager>("AnalyticsManager");
+		AnalyticsPopup popup = Add<AnalyticsPopup>("AnalyticsPopup");
+		popup.label = Add<UILabel>("Label", popup.transform);
+		popup.highlight = New("Highlight", popup.transform);
+		popup.highlight.SetActive(false);
+		analytics.analyticsPopupPrefab = Prefab(popup);
+		analytics.analyticsPathMaterials = new[] { Mat("Path P1"), Mat("Path P2"), Mat("Path P3"), Mat("Path P4") };
+		analytics.generalMaterials = new[] { Mat("General") };
+		Activate(analytics);
 
 		AstarPath astar = Add<AstarPath>("Astar");
 		astar.searchTag = "Navpoint";

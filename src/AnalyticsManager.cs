@@ -71,6 +71,8 @@ public class AnalyticsManager : MonoBehaviour {
 	
 	// User stuff
 	public void AddKey(int playerid, Key item, Tile tile = null) {
+		if(playthrough != null)
+			playthrough.AddKey(playerid, item, tile);
 	}
 	
 	public void ShowAnalyticsForLevel() {

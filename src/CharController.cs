@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// A player's character in the level. It joins the game's players when it comes into the scene,
-/// keeps track of the tile under it, and takes damage from enemies, from effects such as poison
+/// keeps track of the tile under it (reporting each new tile to the analytics), and takes damage from enemies, from effects such as poison
 /// over their duration, and from the dragon's breath and tail; killed in the dragon's fight, it is
 /// handed to the dragon.
 /// </summary>
@@ -57,6 +57,10 @@ public class CharController : MonoBehaviour
 			if (t != null && t != currentTile)
 			{
 				currentTile = t;
+				if (AnalyticsManager.inst != null)
+				{
+					AnalyticsManager.inst.AddKey(rpgCharacter.index, Key.Location, t);
+				}
 			}
 		}
 		for (int i = effects.Count - 1; i >= 0; i--)

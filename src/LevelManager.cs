@@ -68,8 +68,9 @@ public class LevelManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Switches between crafting the level and testing it. Entering Test tells the markers and
-	/// darkens the tile masks again; going back tells the markers and removes what only play made.
+	/// Switches between crafting the level and testing it. Entering Test starts recording a
+	/// playthrough from the spawn, tells the markers and darkens the tile masks again; going back
+	/// saves the recording, tells the markers and removes what only play made.
 	/// </summary>
 	public void SetEditMode(EditModes mode)
 	{
@@ -78,8 +79,14 @@ public class LevelManager : MonoBehaviour
 			return;
 		}
 		currentEditMode = mode;
+		AnalyticsManager analytics = AnalyticsManager.inst;
 		if (mode == EditModes.Test)
 		{
+			if (analytics != null)
+			{
+				analytics.playthrough = new RPG.Playthrough();
+				analytics.AddKey(GM.theCharacter.index, Key.Start, markerPlayerSpawn);
+			}
 			MarkerManager.inst.NotifyMarkersGameModeStart();
 			foreach (TileMask mask in _maskTiles.ToArray())
 			{
@@ -88,6 +95,10 @@ public class LevelManager : MonoBehaviour
 		}
 		else
 		{
+			if (analytics != null && analytics.playthrough != null)
+			{
+				analytics.playthrough.Save();
+			}
 			MarkerManager.inst.NotifyMarkersCraftModeStart();
 			foreach (GameObject go in playOnly)
 			{

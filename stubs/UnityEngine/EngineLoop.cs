@@ -57,11 +57,16 @@ namespace UnityEngine
 		/// messages, active so that its clones are.</summary>
 		public static GameObject Prefab(GameObject go)
 		{
-			go.isAsset = true;
+			MarkAsset(go);
 			go.active = true;
-			foreach (Component c in go.components) Unregister(c);
-			foreach (Transform child in go.transform.children) Prefab(child.gameObject);
 			return go;
+		}
+
+		static void MarkAsset(GameObject go)
+		{
+			go.isAsset = true;
+			foreach (Component c in go.components) Unregister(c);
+			foreach (Transform child in go.transform.children) MarkAsset(child.gameObject);
 		}
 
 		static void Frame()
