@@ -33,6 +33,13 @@ public class Scene
 	public TileMask maskPrefab;
 	public CharController playerPrefab;
 	public readonly Dictionary<string, EnemyController> enemyPrefabs = new Dictionary<string, EnemyController>();
+	public UIItemPickupPanel pickupPanel;
+	public UIItemPickupWidget pickupWidgetPrefab;
+	public UIGameOverCharacterStat gameOverRowPrefab;
+	public UIContextButton contextButtonPrefab;
+	public UIInventoryLine inventoryLine;
+	public UIControllerCycleOption cycleOption;
+	public UIACKError ackError;
 	public MapManager map;
 	public DragonController dragon;
 	public UIDragonDisplay dragonDisplay;
@@ -235,6 +242,7 @@ public class Scene
 		Activate(paint);
 
 		BuildPlay();
+		BuildInterface();
 
 		// The level loader's part: one mesh per paint of the theme.
 		meshes.BuildDynamicMeshes();
@@ -338,6 +346,67 @@ public class Scene
 		waterScroll._material = Mat("Water");
 		waterScroll.properties = new[] { "_MainTex" };
 		Activate(waterScroll);
+	}
+
+	/// <summary>
+	/// The interface's managers, panels and widget prefabs.
+	/// </summary>
+	void BuildInterface()
+	{
+		Activate(Add<IC>("IC"));
+		Activate(Add<GamepadManager>("GamepadManager"));
+		Activate(Add<ItemProgressManager>("ItemProgressManager"));
+		UIAlertBox alert = Add<UIAlertBox>("AlertBox");
+		alert.root = New("Root", alert.transform);
+		Add<UIAlertBoxOptions>("OK", alert.root.transform).alertResponseType = UIAlertBoxOptions.AlertResponse.OK;
+		Add<UIAlertBoxOptions>("Cancel", alert.root.transform).alertResponseType = UIAlertBoxOptions.AlertResponse.CANCEL;
+		Activate(alert);
+		Panel<UIContextMenu>((p, r) => p.root = r);
+
+		ackError = Add<UIACKError>("ACKError");
+		ackError.container = Add<UIContainer>("Container", ackError.transform);
+		ackError._root = New("Root", ackError.transform);
+		ackError._root.SetActive(false);
+		ackError._label = Add<UILabel>("Label", ackError._root.transform);
+		ackError._backs = new[] { Add<UISprite>("Back", ackError._root.transform), Add<UISprite>("Shadow", ackError._root.transform) };
+		ackError._backs[0].transform.localPosition = new Vector3(0f, 20f, 0f);
+		ackError._cancel = New("Cancel", ackError._root.transform);
+		ackError._cancel.SetActive(false);
+		Activate(ackError);
+
+		pickupPanel = Activate(Add<UIItemPickupPanel>("PickupPanel"));
+		pickupWidgetPrefab = Add<UIItemPickupWidget>("PickupWidget");
+		pickupWidgetPrefab.sprite = Add<UISprite>("Icon", pickupWidgetPrefab.transform);
+		pickupWidgetPrefab.statLabels = new UILabel[0];
+		Prefab(pickupWidgetPrefab);
+
+		gameOverRowPrefab = Add<UIGameOverCharacterStat>("GameOverRow");
+		UIGameOverCharacterStat row = gameOverRowPrefab;
+		row.root = New("Root", row.transform);
+		UILabel[] cells = new UILabel[7];
+		for (int i = 0; i < 7; i++) cells[i] = Add<UILabel>("Cell" + i, row.root.transform);
+		row._name = cells[0]; row._time = cells[1]; row._deaths = cells[2]; row._kills = cells[3];
+		row._chests = cells[4]; row._loot = cells[5]; row._gold = cells[6];
+		Prefab(row);
+
+		contextButtonPrefab = Add<UIContextButton>("ContextButton");
+		contextButtonPrefab.label = Add<UILabel>("Label", contextButtonPrefab.transform);
+		Prefab(contextButtonPrefab);
+
+		inventoryLine = Add<UIInventoryLine>("InventoryLine");
+		inventoryLine.charPanel = Activate(Add<UICharacterPanel>("CharacterPanel"));
+		inventoryLine.lineSegments = new Transform[3];
+		for (int i = 0; i < 3; i++) inventoryLine.lineSegments[i] = New("Segment" + i, inventoryLine.transform).transform;
+		inventoryLine.lineSegments[0].localPosition = new Vector3(0f, 100f, 0f);
+		inventoryLine.vLine = Add<UISprite>("Line", inventoryLine.transform);
+		inventoryLine.arrows = new[] { New("Up", inventoryLine.transform), New("Down", inventoryLine.transform) };
+		Activate(inventoryLine);
+
+		cycleOption = Add<UIControllerCycleOption>("CycleOption");
+		cycleOption.leftButton = Add<UIContextButton>("Left", cycleOption.transform).gameObject;
+		cycleOption.rightButton = Add<UIContextButton>("Right", cycleOption.transform).gameObject;
+		cycleOption.rightButton.GetComponent<UIContextButton>().context = (UIContextMenu.ContextType)1;
+		Activate(cycleOption);
 	}
 
 	void BuildMap()

@@ -1,13 +1,19 @@
 using UnityEngine;
 
 /// <summary>
-/// Gamepad focus and navigation in the interface.
+/// Gamepad focus in the interface: the container the gamepad moves in, and the Back button, which
+/// leaves it unless Back is blocked.
 /// </summary>
 public class GamepadManager : MonoBehaviour
 {
 	public static GamepadManager inst;
 
 	public bool blockBack;
+	public UIContainer currentContainer;
+	/// <summary>
+	/// The player whose Back press was handled last; -1 is none.
+	/// </summary>
+	public int backPlayer = -1;
 
 	void Awake()
 	{
@@ -16,9 +22,23 @@ public class GamepadManager : MonoBehaviour
 
 	public void SetUIContainer(UIContainer container, bool state)
 	{
+		if (state)
+		{
+			currentContainer = container;
+		}
+		else if (currentContainer == container)
+		{
+			currentContainer = null;
+		}
 	}
 
 	public void ProcessBack(int playerId, bool state)
 	{
+		if (blockBack)
+		{
+			return;
+		}
+		backPlayer = playerId;
+		currentContainer = null;
 	}
 }

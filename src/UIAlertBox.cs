@@ -1,11 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// The OK or cancel alert box.
+/// The OK or cancel alert box: answering closes it and keeps the choice for whoever opened it.
 /// </summary>
 public class UIAlertBox : MonoBehaviour
 {
 	public static UIAlertBox inst;
+
+	public GameObject root;
+	public bool answered;
+	public bool choice;
 
 	void Awake()
 	{
@@ -14,5 +18,8 @@ public class UIAlertBox : MonoBehaviour
 
 	public void ReturnChoice(bool ok)
 	{
+		choice = ok;
+		answered = true;
+		root.SetActive(false);
 	}
 }

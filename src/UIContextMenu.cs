@@ -1,7 +1,8 @@
+using System;
 using UnityEngine;
 
 /// <summary>
-/// The context menu.
+/// The context menu: choosing closes it and runs the action whoever opened it gave.
 /// </summary>
 public class UIContextMenu : MonoBehaviour
 {
@@ -11,6 +12,9 @@ public class UIContextMenu : MonoBehaviour
 	{
 	}
 
+	public GameObject root;
+	public Action<ContextType> action;
+
 	void Awake()
 	{
 		inst = this;
@@ -18,5 +22,10 @@ public class UIContextMenu : MonoBehaviour
 
 	public void ProcessContext(ContextType type)
 	{
+		root.SetActive(false);
+		if (action != null)
+		{
+			action(type);
+		}
 	}
 }
