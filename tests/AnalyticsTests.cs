@@ -9,13 +9,13 @@ using Xunit;
 public class AnalyticsTests : EngineTest
 {
 	readonly Scene scene;
-	readonly Tile[] row = new Tile[4];
+	readonly Tile[] row;
 
 	public AnalyticsTests()
 	{
-		Tile._counter = 0;
 		scene = Scene.Load();
-		for (int x = 0; x < 4; x++) row[x] = scene.AddTile(TileType.Normal, x, 0);
+		Tile[,] field = Field(scene, 4, 1);
+		row = new[] { field[0, 0], field[1, 0], field[2, 0], field[3, 0] };
 		scene.markers.AddMarker("PlayerSpawn", row[0]);
 		EngineLoop.Tick();
 	}

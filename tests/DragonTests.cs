@@ -26,11 +26,6 @@ public class DragonTests : EngineTest
 		return (CharController)UnityEngine.Object.Instantiate(scene.playerPrefab, new Vector3(x, 0f, z), Quaternion.identity);
 	}
 
-	static bool TickUntil(Func<bool> done, int frames = 600)
-	{
-		for (int i = 0; i < frames && !done(); i++) EngineLoop.Tick();
-		return done();
-	}
 
 	bool Playing(string state) { return dragon._animator.GetCurrentAnimatorStateInfo(0).IsName(state); }
 

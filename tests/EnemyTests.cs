@@ -6,15 +6,12 @@ using Xunit;
 public class EnemyTests : EngineTest
 {
 	readonly Scene scene;
-	readonly Tile[,] field = new Tile[9, 5];
+	readonly Tile[,] field;
 
 	public EnemyTests()
 	{
-		Tile._counter = 0;
 		scene = Scene.Load();
-		for (int x = 0; x < 9; x++)
-			for (int z = 0; z < 5; z++)
-				field[x, z] = scene.AddTile(TileType.Normal, x, z);
+		field = Field(scene, 9, 5);
 		EngineLoop.Tick();
 	}
 
@@ -35,11 +32,6 @@ public class EnemyTests : EngineTest
 		return go.GetComponent<T>();
 	}
 
-	static bool TickUntil(Func<bool> done, int frames = 600)
-	{
-		for (int i = 0; i < frames && !done(); i++) EngineLoop.Tick();
-		return done();
-	}
 
 	static void Place(Component c, Tile t) { c.transform.position = t._centerTop; }
 

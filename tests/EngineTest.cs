@@ -34,6 +34,28 @@ public abstract class EngineTest
 		return go.AddComponent<T>();
 	}
 
+	/// <summary>Ticks until done, at most the given frames; waiting lets web requests answer.</summary>
+	protected static bool TickUntil(Func<bool> done, int frames = 600, int waitMs = 0)
+	{
+		for (int i = 0; i < frames && !done(); i++)
+		{
+			EngineLoop.Tick();
+			if (waitMs > 0) System.Threading.Thread.Sleep(waitMs);
+		}
+		return done();
+	}
+
+	/// <summary>A level of normal tiles, width by depth, numbered from 0 as the editor lays them.</summary>
+	protected static Tile[,] Field(Scene scene, int width, int depth)
+	{
+		Tile._counter = 0;
+		Tile[,] field = new Tile[width, depth];
+		for (int x = 0; x < width; x++)
+			for (int z = 0; z < depth; z++)
+				field[x, z] = scene.AddTile(TileType.Normal, x, z);
+		return field;
+	}
+
 	/// <summary>What the action writes to standard output.</summary>
 	protected static string Output(Action action)
 	{

@@ -38,15 +38,6 @@ public class MapTests : EngineTest, IDisposable
 
 	static void SaveProgress(IEnumerable<MapEntry> entries) { FileIO.SaveData("tester_Progress.bytes", ZipHelper.CompressString(Json(entries.ToList()))); }
 
-	static bool TickUntil(Func<bool> done, int frames = 300)
-	{
-		for (int i = 0; i < frames && !done(); i++)
-		{
-			EngineLoop.Tick();
-			Thread.Sleep(5);
-		}
-		return done();
-	}
 
 	static MapMarker Marker(Transform root, string id) { return root.Find(id).GetComponent<MapMarker>(); }
 
@@ -140,7 +131,7 @@ public class MapTests : EngineTest, IDisposable
 			Scene scene = Scene.LoadMap();
 			EngineLoop.Tick(3);
 			Assert.Same(scene.map.bustedMapImage, scene.map.GetAdventureMapImage("adv9"));
-			Assert.True(TickUntil(() => File.Exists(Path.Combine(data, "m_adv9.png"))));
+			Assert.True(TickUntil(() => File.Exists(Path.Combine(data, "m_adv9.png")), 300, 5));
 			Assert.Equal((7, 5), (scene.map.GetAdventureMapImage("adv9").width, scene.map.GetAdventureMapImage("adv9").height));
 		}
 	}
@@ -182,9 +173,9 @@ public class MapTests : EngineTest, IDisposable
 			AdventureRatings r = new AdventureRatings { id = a.id };
 			scene.adventures.ratings.Add(r);
 			a.SetLevelRating(1);
-			Assert.True(TickUntil(() => r.likes == 1));
+			Assert.True(TickUntil(() => r.likes == 1, 300, 5));
 			a.SetLevelRating(3);
-			Assert.True(TickUntil(() => r.dislikes == 1));
+			Assert.True(TickUntil(() => r.dislikes == 1, 300, 5));
 			Assert.Equal((0, 0, 3), (r.likes, r.nlikes, r.current_like));
 			Assert.Equal(new[] { 0, 0, 1 }, server.votes[a.id]);
 			other.SetLevelRating(1);
@@ -194,7 +185,7 @@ public class MapTests : EngineTest, IDisposable
 			string log = Output(() =>
 			{
 				a.SetLevelRating(2);
-				TickUntil(() => false, 100);
+				TickUntil(() => false, 100, 5);
 			});
 			Assert.Contains("Send Rating Failed : Lava Pit", log);
 		}

@@ -5,15 +5,12 @@ using Xunit;
 public class MarkerTests : EngineTest
 {
 	readonly Scene scene;
-	readonly Tile[,] grid = new Tile[3, 3];
+	readonly Tile[,] grid;
 
 	public MarkerTests()
 	{
-		Tile._counter = 0;
 		scene = Scene.Load();
-		for (int x = 0; x < 3; x++)
-			for (int z = 0; z < 3; z++)
-				grid[x, z] = scene.AddTile(TileType.Normal, x, z);
+		grid = Field(scene, 3, 3);
 		EngineLoop.Tick();
 	}
 
