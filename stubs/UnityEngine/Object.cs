@@ -15,8 +15,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return _name; } set { _name = value; } }
 
-		public int GetInstanceID() { return id; }
-
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -48,8 +46,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 
 		public static void Destroy(Object obj, float t) { EngineLoop.ScheduleDestroy(obj, t); }
-
-		public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj, true); }
 
 		public static Object Instantiate(Object original) { return EngineLoop.Clone(original, null, Quaternion.identity); }
 
@@ -274,15 +270,7 @@ namespace UnityEngine
 
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 
-		public void StopAllCoroutines() { EngineLoop.StopRoutines(this, null); }
-
 		public void Invoke(string methodName, float time) { EngineLoop.invokes.Add(new EngineLoop.Pending(this, methodName, Time.timeExact + time)); }
-
-		public void CancelInvoke() { EngineLoop.invokes.RemoveAll(p => p.target == this); }
-
-		public void CancelInvoke(string methodName) { EngineLoop.invokes.RemoveAll(p => p.target == this && p.method == methodName); }
-
-		public bool IsInvoking(string methodName) { return EngineLoop.invokes.Exists(p => p.target == this && p.method == methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

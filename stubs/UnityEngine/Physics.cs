@@ -23,7 +23,6 @@ namespace UnityEngine
 		public static implicit operator LayerMask(int intVal) { return new LayerMask { mask = intVal }; }
 
 		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName); }
-		public static string LayerToName(int layer) { return names[layer]; }
 	}
 
 	public struct RaycastHit

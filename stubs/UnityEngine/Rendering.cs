@@ -383,7 +383,6 @@ namespace UnityEngine
 		public void SetFloat(int id, float value) { parameters[id] = value; }
 		public float GetFloat(int id) { return Get<float>(id); }
 		public void SetInteger(int id, int value) { parameters[id] = value; }
-		public int GetInteger(int id) { return Get<int>(id); }
 		public void SetTrigger(int id) { parameters[id] = true; }
 		public void ResetTrigger(int id) { parameters.Remove(id); }
 	}
