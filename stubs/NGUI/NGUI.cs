@@ -128,8 +128,6 @@ public class UIDraggablePanel : MonoBehaviour
 [System.Serializable]
 public class EventDelegate
 {
-	public delegate void Callback();
-
 	public MonoBehaviour target;
 	public string methodName;
 
@@ -140,8 +138,6 @@ public class EventDelegate
 		this.target = target;
 		this.methodName = methodName;
 	}
-
-	public EventDelegate(Callback call) : this(call.Target as MonoBehaviour, call.Method.Name) { }
 
 	public void Execute()
 	{
