@@ -50,24 +50,18 @@ public class CharController : MonoBehaviour
 	{
 		moving = _transform.position != lastPosition;
 		lastPosition = _transform.position;
-		RaycastHit hit;
-		if (Physics.Raycast(_transform.position + Vector3.up * 0.5f, Vector3.down, out hit, 2f, tileMask))
+		Tile t = TileHelper.TileBelow(_transform.position + Vector3.up * 0.5f, tileMask);
+		if (t != null && t != currentTile)
 		{
-			Tile t = hit.collider.GetComponent<Tile>();
-			if (t != null && t != currentTile)
+			currentTile = t;
+			if (AnalyticsManager.inst != null)
 			{
-				currentTile = t;
-				if (AnalyticsManager.inst != null)
-				{
-					AnalyticsManager.inst.AddKey(rpgCharacter.index, Key.Location, t);
-				}
+				AnalyticsManager.inst.AddKey(rpgCharacter.index, Key.Location, t);
 			}
 		}
 		for (int i = effects.Count - 1; i >= 0; i--)
 		{
-			float dt = Mathf.Min(Time.deltaTime, effects[i].duration);
-			effects[i].duration -= dt;
-			Hurt(effects[i].amount * dt);
+			Hurt(effects[i].Tick());
 			if (effects[i].duration <= 0f)
 			{
 				effects.RemoveAt(i);

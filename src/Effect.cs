@@ -13,4 +13,14 @@ public class Effect
 		this.type = type;
 		this.amount = amount;
 	}
+
+	/// <summary>
+	/// Runs the effect for this frame, no longer than it has left, and gives the amount it does.
+	/// </summary>
+	public float Tick()
+	{
+		float dt = UnityEngine.Mathf.Min(UnityEngine.Time.deltaTime, duration);
+		duration -= dt;
+		return amount * dt;
+	}
 }

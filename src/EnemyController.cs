@@ -212,9 +212,7 @@ public class EnemyController : MonoBehaviour
 	{
 		for (int i = dots.Count - 1; i >= 0; i--)
 		{
-			float dt = Mathf.Min(Time.deltaTime, dots[i].duration);
-			dots[i].duration -= dt;
-			DamageUnit(dots[i].amount * dt, null);
+			DamageUnit(dots[i].Tick(), null);
 			if (dots[i].duration <= 0f)
 			{
 				dots.RemoveAt(i);
@@ -227,12 +225,7 @@ public class EnemyController : MonoBehaviour
 	/// </summary>
 	public void ProcessTraps()
 	{
-		RaycastHit hit;
-		Tile t = null;
-		if (Physics.Raycast(_transform.position + Vector3.up * 0.5f, Vector3.down, out hit, 2f, tileMask))
-		{
-			t = hit.collider.GetComponent<Tile>();
-		}
+		Tile t = TileHelper.TileBelow(_transform.position + Vector3.up * 0.5f, tileMask);
 		if (t == trapTile)
 		{
 			return;
@@ -345,11 +338,11 @@ public class EnemyController : MonoBehaviour
 		Vector3 next = path[pathIndex];
 		if (next.y - _transform.position.y > stepHeight)
 		{
-			RaycastHit hit;
 			pathIndex++;
-			if (Physics.Raycast(next + Vector3.up, Vector3.down, out hit, 2f, tileMask) && hit.collider.GetComponent<Tile>() != null)
+			Tile step = TileHelper.TileBelow(next + Vector3.up, tileMask);
+			if (step != null)
 			{
-				HighClimb(hit.collider.GetComponent<Tile>());
+				HighClimb(step);
 			}
 			return;
 		}

@@ -25,4 +25,13 @@ public static class TileHelper
 		float angle = Mathf.Atan2(to.x - from.x, to.z - from.z) * Mathf.Rad2Deg;
 		return (Mathf.RoundToInt(angle / 45f) + 8) % 8;
 	}
+
+	/// <summary>
+	/// The tile whose top lies within two units below the point, or null.
+	/// </summary>
+	public static Tile TileBelow(Vector3 point, int layerMask)
+	{
+		RaycastHit hit;
+		return Physics.Raycast(point, Vector3.down, out hit, 2f, layerMask) ? hit.collider.GetComponent<Tile>() : null;
+	}
 }
