@@ -500,12 +500,14 @@ public class Scene
 		dragon.fireLight = Add<Light>("FireLight", d.transform);
 		dragon.fireLight.intensity = 0f;
 		dragon.fireBreathExand = Add<ParticleSystem>("FireExpand", d.transform);
-		dragon.fireBreath = new[] { Add<ParticleSystem>("Fire0", d.transform), Add<ParticleSystem>("Fire1", d.transform) };
 		dragon.groundSlamParticle = Add<ParticleSystem>("Slam", d.transform);
 		string[] points = { "ProjectileOrigin", "FireMover", "TailSlamTarget", "NumberPopUp", "TailAimer", "HeadAimer", "NeckAimer", "Pointer" };
 		Transform[] t = new Transform[points.Length];
 		for (int i = 0; i < points.Length; i++) t[i] = New(points[i], d.transform).transform;
-		t[0].localPosition = new Vector3(0f, 1f, 3f);
+		t[0].localPosition = t[5].localPosition = new Vector3(0f, 1f, 3f);
+		// The breath leaves the head under the fire mover, tilted down toward the ground.
+		dragon.fireBreath = new[] { Add<ParticleSystem>("Fire0", t[1]), Add<ParticleSystem>("Fire1", t[1]) };
+		foreach (ParticleSystem fire in dragon.fireBreath) fire.transform.localEulerAngles = new Vector3(15f, 0f, 0f);
 		t[2].localPosition = new Vector3(0f, -1.5f, -5f);
 		dragon.projectileOriginPoint = t[0]; dragon.fireMover = t[1]; dragon.tailSlamTarget = t[2]; dragon.numberPopUpPos = t[3];
 		dragon.tailAimer = t[4]; dragon.headAimer = t[5]; dragon.neckAimer = t[6]; dragon.pointer = t[7];
@@ -607,8 +609,20 @@ public class Scene
 	static void Swing(ClipEvents clips, string state, float spin)
 	{
 		clips.On(state, 0f, "OnAttackStartEnd", 1).On(state, 0.2f, "ToggleWeaponCollider", 1).On(state, 0.3f, "DeployAttack", 0)
-			.On(state, 0.6f, "OnAttackStartEnd", 0);
+			.On(state, 0.5f, "ToggleWeaponCollider", 0).On(state, 0.6f, "OnAttackStartEnd", 0);
 		if (spin > 0f) clips.On(state, 0.1f, "StartHeavySpin", (int)spin).On(state, 0.5f, "StopHeavySpin");
+	}
+
+	// The swings that EC_Heavy plays: frontal, and turning 90 or 180 degrees to either side.
+	static void HeavySwings(EC_Heavy heavy)
+	{
+		ClipEvents clips = heavy.GetComponent<ClipEvents>();
+		Swing(clips, "Attacks.Frontal Attack", 0f);
+		foreach (string side in new[] { "Left", "Right" })
+		{
+			Swing(clips, "Attacks.90 " + side, 90f);
+			Swing(clips, "Attacks.180 " + side, 180f);
+		}
 	}
 
 	static Collider Weapon(Component owner)
@@ -642,16 +656,12 @@ public class Scene
 		charger.GetComponent<ClipEvents>().On("Base Layer.ChargeBuildUp", 0.5f, "ToggleChargeMovement", 2)
 			.On("Base Layer.ChargeEnd", 0.5f, "ToggleChargeMovement", 0).On("Base Layer.ChargeConnect", 0.5f, "ToggleChargeMovement", 0);
 
+		HeavySwings(charger);
+
 		EC_Heavy heavy = Enemy<EC_Heavy>("Heavy");
 		heavy.hitCollider = Weapon(heavy);
 		heavy.meleeAttackRange = 1.5f;
-		ClipEvents heavyClips = heavy.GetComponent<ClipEvents>();
-		Swing(heavyClips, "Attacks.Frontal Attack", 0f);
-		foreach (string side in new[] { "Left", "Right" })
-		{
-			Swing(heavyClips, "Attacks.90 " + side, 90f);
-			Swing(heavyClips, "Attacks.180 " + side, 180f);
-		}
+		HeavySwings(heavy);
 
 		EC_GolemMini mini = Enemy<EC_GolemMini>("MiniGolem");
 		GameObject rock = Thing("Rock");
@@ -675,7 +685,10 @@ public class Scene
 		bomb.explodePrefab = Thing("Explosion");
 
 		EC_Slug slug = Enemy<EC_Slug>("Slug");
-		slug.attackParticle = Add<ParticleSystem>("PoisonBurst", slug.transform);
+		// On the slug's own object, so that its particles' collisions reach the slug's handler; the
+		// burst runs along the ground, so it meets bodies and not the tiles.
+		slug.attackParticle = slug.gameObject.AddComponent<ParticleSystem>();
+		slug.attackParticle.collidesWith = ~(1 << TileLayer);
 		slug.GetComponent<ClipEvents>().On("Base Layer.Explode", 0.8f, "FinishedDeathAnimation");
 
 		EC_Summoner summoner = Enemy<EC_Summoner>("Summoner", 6f);

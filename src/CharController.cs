@@ -21,7 +21,7 @@ public class CharController : MonoBehaviour
 	/// The damage of one hit of its weapon.
 	/// </summary>
 	public float damage = 10f;
-	public float dragonBreathDamage = 5f;
+	public float dragonBreathDamage = 0.5f;
 	public float dragonTailDamage = 20f;
 	public LayerMask tileMask = -1;
 	public List<Effect> effects = new List<Effect>();

@@ -145,7 +145,7 @@ public class EnemyController : MonoBehaviour
 		}
 		ProcessDots();
 		CheckHeightDeath();
-		if (state == EnemyStates.Dead)
+		if (state == EnemyStates.Dead || health <= 0f)
 		{
 			return;
 		}
@@ -501,8 +501,8 @@ public class EnemyController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Death: the marker is told (so it may respawn its enemy) unless the enemy was summoned, and
-	/// the summoner counts one enemy less.
+	/// Death: the marker is told (so it may respawn its enemy) unless the enemy was summoned, the
+	/// summoner counts one enemy less, and the body is removed.
 	/// </summary>
 	public virtual void KillUnit()
 	{
@@ -521,6 +521,9 @@ public class EnemyController : MonoBehaviour
 		{
 			summonedBy.spawnedEnemies.Remove(this);
 		}
+		// The body goes once the death animation is over, whatever a subclass does with
+		// FinishedDeathAnimation.
+		Destroy(gameObject, 2f);
 	}
 
 	public virtual void FinishedDeathAnimation()
@@ -551,7 +554,7 @@ public class EnemyController : MonoBehaviour
 
 	public virtual void StunUnit(float time)
 	{
-		if (state == EnemyStates.Dead)
+		if (state == EnemyStates.Dead || health <= 0f)
 		{
 			return;
 		}

@@ -54,6 +54,7 @@ public class DragonTests : EngineTest
 	public void APlayerEnteringIsLockedOnAndAttackedFromLongRange()
 	{
 		CharController player = Player(0f, -10f);
+		player.health = 1000f;
 		EngineLoop.Tick(2);
 		Player(3f, -10f);
 		EngineLoop.Tick(2);
@@ -103,8 +104,7 @@ public class DragonTests : EngineTest
 			breath = Playing("Base Layer.Breathe Fire") || Playing("Base Layer.Breathe Fire Pan");
 		}
 		Assert.True(breath);
-		player.SendMessage("OnParticleCollision", dragon.fireBreath[0].gameObject);
-		Assert.Equal(95f, player.health);
+		Assert.True(TickUntil(() => player.health < 100f, 60));
 		Assert.True(TickUntil(() => Playing("Base Layer.Idle"), 120));
 
 		player.transform.position = new Vector3(1f, 0f, 6f);
@@ -167,8 +167,16 @@ public class DragonTests : EngineTest
 
 		Projectile arrow = (Projectile)UnityEngine.Object.Instantiate(scene.dragon.fireballPrefab, new Vector3(0f, 5f, -20f), Quaternion.identity);
 		arrow.characterOwner = player;
-		dragon.SendMessage("OnParticleCollision", arrow.gameObject);
+		ParticleSystem sparks = Child<ParticleSystem>(arrow);
+		sparks.transform.position = new Vector3(1f, 1.5f, -6f);
+		sparks.emissionRate = 60f;
+		sparks.Play();
+		Assert.True(TickUntil(() => dragon.damageDealt > 10f, 30));
 		Assert.Equal(18f, (float)dragon.damageDealt);
+		EngineLoop.Tick(11);
+		Assert.Equal(18f, (float)dragon.damageDealt);
+		Assert.True(TickUntil(() => dragon.damageDealt > 18f, 3));
+		sparks.Stop();
 
 		dragon.Health = 5f;
 		dragon.DamageUnit(10f, player);

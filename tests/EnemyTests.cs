@@ -33,18 +33,25 @@ public class EnemyTests : EngineTest
 	}
 
 
+	/// <summary>An enemy spawned by its marker in Test mode, at level offset 0.</summary>
+	EnemyController FromMarker(string name, int x, int z)
+	{
+		scene.markers.AddMarker(name + "Marker", field[x, z]);
+		EngineLoop.Tick();
+		LevelManager.inst.SetEditMode(EditModes.Test);
+		EngineLoop.Tick(2);
+		EnemyController enemy = Enemies().Single();
+		enemy.levelOffset = 0;
+		return enemy;
+	}
+
 	static void Place(Component c, Tile t) { c.transform.position = t._centerTop; }
 
 	[Fact]
 	public void EnemyWakesPathsAttacksAndDies()
 	{
 		CharController player = Player(7, 2);
-		scene.markers.AddMarker("GoblinMarker", field[0, 2]);
-		EngineLoop.Tick();
-		LevelManager.inst.SetEditMode(EditModes.Test);
-		EngineLoop.Tick(2);
-		EnemyController goblin = Enemies().Single();
-		goblin.levelOffset = 0;
+		EnemyController goblin = FromMarker("Goblin", 0, 2);
 		Assert.Equal((EnemyStates.Idle, true), (goblin.CurrentAIState, goblin.setup));
 		EngineLoop.Tick(30);
 		Assert.Equal(EnemyStates.Idle, goblin.CurrentAIState);
@@ -227,30 +234,59 @@ public class EnemyTests : EngineTest
 	}
 
 	[Fact]
-	public void SlugBurstsPoisonAndDiesAfterItsExplosion()
+	public void SlugBurstPoisonsThePlayerBesideItAndHoldsStill()
 	{
 		CharController player = Player(3, 2);
 		EC_Slug slug = Spawn<EC_Slug>("Slug", 2, 2);
-		Assert.True(TickUntil(() => slug.attackParticle.isPlaying, 120));
+		Assert.True(TickUntil(() => player.effects.Count > 0, 120));
+		Assert.True(slug.attackParticle.isPlaying);
 		Vector3 at = slug.transform.position;
-		Place(player, field[6, 2]);
-		EngineLoop.Tick(50);
+		Place(player, field[6, 0]);
+		Effect poison = player.effects.Single();
+		Assert.Equal(EffectType.Poison, poison.type);
+		EngineLoop.Tick(40);
 		Assert.True(slug.attackParticle.isPlaying);
 		Assert.Equal(at, slug.transform.position);
-		EngineLoop.Tick(15);
+		EngineLoop.Tick(25);
 		Assert.False(slug.attackParticle.isPlaying);
-
-		slug.SendMessage("OnParticleCollision", player.gameObject);
-		Effect poison = player.effects.Single();
-		Assert.Equal((2f, EffectType.Poison), (poison.duration, poison.type));
-		EngineLoop.Tick(130);
+		EngineLoop.Tick(65);
 		Assert.Empty(player.effects);
 		Assert.InRange(player.health, 79.9f, 80.1f);
+	}
 
-		slug.KillUnit();
+	[Fact]
+	public void SlugStruckDeadInAFightExplodesDiesAndItsMarkerSpawnsOneMore()
+	{
+		CharController player = Player(3, 2);
+		EnemyController slug = FromMarker("Slug", 2, 2);
+		Assert.True(TickUntil(() => slug.CurrentAIState == EnemyStates.Attacking, 300));
+		slug.DamageUnit(100f, player);
+		EngineLoop.Tick(30);
+		Assert.Equal(Animator.StringToHash("Base Layer.Explode"), slug._animator.GetCurrentAnimatorStateInfo(0).nameHash);
 		Assert.NotEqual(EnemyStates.Dead, slug.CurrentAIState);
-		EngineLoop.Tick(50);
-		Assert.Equal(EnemyStates.Dead, slug.CurrentAIState);
+		Assert.True(TickUntil(() => slug.CurrentAIState == EnemyStates.Dead, 30));
+		Assert.True(TickUntil(() => slug == null, 180));
+		EngineLoop.Tick(180);
+		Assert.IsType<EC_Slug>(Enemies().Single());
+	}
+
+	[Fact]
+	public void ChargerUpCloseSwingsLikeTheHeavyAndHurts()
+	{
+		CharController player = Player(2, 4);
+		EC_Heavy charger = (EC_Heavy)FromMarker("Charger", 2, 2);
+		Assert.True(TickUntil(() => player.health < 100f, 400));
+		Assert.True(charger.attacking);
+	}
+
+	[Fact]
+	public void GolemPutsItsWeaponAwayWhenItsSwingEnds()
+	{
+		Player(3, 3);
+		EC_Golem golem = (EC_Golem)FromMarker("Golem", 3, 2);
+		Assert.True(TickUntil(() => golem.hitColliders[0].enabled, 600));
+		Assert.True(TickUntil(() => !golem.attacking, 60));
+		Assert.False(golem.hitColliders[0].enabled);
 	}
 
 	[Fact]

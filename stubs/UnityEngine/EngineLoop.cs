@@ -1,6 +1,7 @@
 // Stand-in for Unity's player loop, for the host program: Tick runs frames (Start, FixedUpdate, the
-// physics step, Update, Invokes and coroutines, LateUpdate, due destroys); the scripts' messages
-// are found by reflection as Unity finds them. Also Instantiate's cloning and Destroy. Not Unity.
+// physics step, the particles, Update, Invokes and coroutines, LateUpdate, due destroys); the
+// scripts' messages are found by reflection as Unity finds them. Also Instantiate's cloning and
+// Destroy. Not Unity.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,6 +15,7 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Collider> colliders = new List<Collider>();
 		internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+		internal static readonly List<ParticleSystem> particles = new List<ParticleSystem>();
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
 		internal static readonly List<Pending> invokes = new List<Pending>();
 		static readonly List<Pending> destroys = new List<Pending>();
@@ -43,6 +45,7 @@ namespace UnityEngine
 			behaviours.Clear();
 			colliders.Clear();
 			bodies.Clear();
+			particles.Clear();
 			routines.Clear();
 			invokes.Clear();
 			destroys.Clear();
@@ -84,6 +87,7 @@ namespace UnityEngine
 			}
 			Broadcast("FixedUpdate");
 			Physics.Step();
+			foreach (ParticleSystem ps in particles.ToArray()) ps.Step();
 			Broadcast("Update");
 			foreach (Pending p in invokes.ToArray())
 			{
@@ -117,6 +121,7 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb) behaviours.Add(mb);
 			else if (c is Collider col) colliders.Add(col);
 			else if (c is Rigidbody rb) bodies.Add(rb);
+			else if (c is ParticleSystem ps) particles.Add(ps);
 		}
 
 		static void Unregister(Component c)
@@ -124,6 +129,7 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb) behaviours.Remove(mb);
 			else if (c is Collider col) colliders.Remove(col);
 			else if (c is Rigidbody rb) bodies.Remove(rb);
+			else if (c is ParticleSystem ps) particles.Remove(ps);
 		}
 
 		// ---- messages ----

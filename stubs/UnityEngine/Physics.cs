@@ -203,7 +203,7 @@ namespace UnityEngine
 			return tin;
 		}
 
-		static bool Cast(Vector3 origin, Vector3 direction, Vector3 margin, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		internal static bool Cast(Vector3 origin, Vector3 direction, Vector3 margin, out RaycastHit hitInfo, float maxDistance, int layerMask, bool solidOnly = false)
 		{
 			hitInfo = new RaycastHit();
 			Vector3 d = direction.normalized;
@@ -211,7 +211,7 @@ namespace UnityEngine
 			bool found = false;
 			foreach (Collider c in EngineLoop.colliders)
 			{
-				if (!InMask(c, layerMask)) continue;
+				if (!InMask(c, layerMask) || (solidOnly && c.isTrigger)) continue;
 				Vector3 n;
 				float t = Hit(c, origin, d, margin, out n);
 				if (t < 0f || t > best) continue;

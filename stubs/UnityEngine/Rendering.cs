@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering and animation components: they hold their data and nothing is
 // drawn (Mesh, MeshFilter, Renderer, Material, Texture2D, Light, ParticleSystem, Animator,
-// Animation, Gizmos, Screen). Not Unity.
+// Animation, Gizmos, Screen); only particles act: they meet colliders. Not Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -323,12 +323,47 @@ namespace UnityEngine
 		public Color color = Color.white;
 	}
 
+	/// <summary>Emits emissionRate particles a second while it plays; each travels from the
+	/// transform along its forward direction at startSpeed for startLifetime seconds (simulated in
+	/// its local space). A particle that meets a solid collider of a collidesWith layer is gone;
+	/// once a frame for each collider met, OnParticleCollision goes to the scripts on this
+	/// GameObject (with the collider's GameObject) and to those on the collider's (with this
+	/// GameObject).</summary>
 	public class ParticleSystem : Component
 	{
 		public float emissionRate = 10f;
+		public float startSpeed = 10f;
+		public float startLifetime = 1f;
+		public LayerMask collidesWith = -1;
 		public bool isPlaying { get; private set; }
+		readonly List<float> ages = new List<float>();
+		float toEmit;
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
+
+		internal void Step()
+		{
+			if (!gameObject.activeInHierarchy) return;
+			float dt = Time.fixedDeltaTime;
+			for (toEmit += isPlaying ? emissionRate * dt : 0f; toEmit >= 1f; toEmit--) ages.Add(0f);
+			Vector3 origin = transform.position, forward = transform.forward;
+			HashSet<Collider> met = new HashSet<Collider>();
+			for (int i = ages.Count - 1; i >= 0; i--)
+			{
+				RaycastHit hit;
+				if (Physics.Cast(origin + forward * (startSpeed * ages[i]), forward, Vector3.zero, out hit, startSpeed * dt, collidesWith, true))
+				{
+					met.Add(hit.collider);
+					ages.RemoveAt(i);
+				}
+				else if ((ages[i] += dt) >= startLifetime) ages.RemoveAt(i);
+			}
+			foreach (Collider c in met)
+			{
+				gameObject.SendMessage("OnParticleCollision", c.gameObject, SendMessageOptions.DontRequireReceiver);
+				if (c) c.gameObject.SendMessage("OnParticleCollision", gameObject, SendMessageOptions.DontRequireReceiver);
+			}
+		}
 	}
 
 	public struct AnimatorStateInfo
