@@ -34,9 +34,9 @@ public class AnalyticsManager : MonoBehaviour {
 	}
 	
 	public void AdjustPlaythrough(TileNavigation nav) {
-		if(nav == TileNavigation.Left)
+		if(nav == TileNavigation.Left && cachedPlaydata.ContainsKey(currentPlayer))
 			currentIndex = Mathf.Clamp(currentIndex - 1, 0, cachedPlaydata[currentPlayer].Count - 1);
-		else if(nav == TileNavigation.Right)
+		else if(nav == TileNavigation.Right && cachedPlaydata.ContainsKey(currentPlayer))
 			currentIndex = Mathf.Clamp(currentIndex + 1, 0, cachedPlaydata[currentPlayer].Count - 1);
 		else if(nav == TileNavigation.Down) {
 			int lastPlayer = currentPlayer;
@@ -89,6 +89,9 @@ public class AnalyticsManager : MonoBehaviour {
 				// Make the path for each player
 				for(int p=0; p<cachedPlayerCount; p++) {
 					int length = playthrough.GetNumberSteps(p);
+					// A player who never left the spawn has a lone Start step: no line, no popups.
+					if(length < 2)
+						continue;
 					// Sized for segment pairs: each step after the first writes its point twice,
 					// so N steps give (N-1)*2 entries, e.g. 4 steps give 6 points.
 					Vector3[] pathPoints = new Vector3[(length - 1) * 2];
@@ -144,7 +147,8 @@ public class AnalyticsManager : MonoBehaviour {
 
 			// Clear path
 			for(int p=0; path != null && p<path.Length; p++) {
-				path[p].StopDrawing3DAuto();
+				if(path[p] != null)
+					path[p].StopDrawing3DAuto();
                 path[p] = null;
 			}
 			foreach(AnalyticsPopup ap in popups)
@@ -188,28 +192,22 @@ public class AnalyticsManager : MonoBehaviour {
 			return;
 		}
 		
-		// The cache is rebuilt only when the adventure id changes; a newer playthrough for the
-		// same adventure keeps the old data.
-		if(cachedAdventureID != AdventureManager.inst.currentAdventure.id) {
-			Debug.Log ("** Caching playthrough data");
-			cachedAdventureID = AdventureManager.inst.currentAdventure.id;
-			cachedPlaydata.Clear();
-			cachedPlayerCount = 0;
-			if(playthrough == null)
-				playthrough = analytics.GetNewestPlaythrough(cachedAdventureID);
-			foreach(Playbit pb in playthrough.bits) {
-				// Each distinct player id gets its own list in recorded order; cachedPlayerCount
-				// counts distinct ids.
-				if(!cachedPlaydata.ContainsKey(pb.p)) {
-					cachedPlaydata.Add(pb.p, new List<Playbit> ());
-					cachedPlayerCount++;
-				}
-				
-				cachedPlaydata[pb.p].Add(pb);
+		// The cache is rebuilt every time, so a newer playthrough of the same adventure is shown.
+		Debug.Log ("** Caching playthrough data");
+		cachedAdventureID = AdventureManager.inst.currentAdventure.id;
+		cachedPlaydata.Clear();
+		cachedPlayerCount = 0;
+		if(playthrough == null)
+			playthrough = analytics.GetNewestPlaythrough(cachedAdventureID);
+		foreach(Playbit pb in playthrough.bits) {
+			// Each distinct player id gets its own list in recorded order; cachedPlayerCount
+			// counts distinct ids.
+			if(!cachedPlaydata.ContainsKey(pb.p)) {
+				cachedPlaydata.Add(pb.p, new List<Playbit> ());
+				cachedPlayerCount++;
 			}
-		}
-		else {
-			Debug.Log ("** Playthrough data already cached");
+			
+			cachedPlaydata[pb.p].Add(pb);
 		}
 	}
 }

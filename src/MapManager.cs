@@ -130,11 +130,11 @@ public class MapManager : MonoBehaviour
 		}
 		else
 		{
-			// With no home the map is regenerated, which starts a new build; this coroutine still
-			// runs on after that call with homePosition left unchanged.
+			// With no home the map is regenerated, which starts a new build; this one stops there.
 			yield return null;
 			Debug.LogError("No home found, rebuilding map!");
 			GenerateMap();
+			yield break;
 		}
 	
 		// instantiate each land tile where needed - start with land tiles
@@ -227,6 +227,7 @@ public class MapManager : MonoBehaviour
 		
 		// wait a frame, populate the neighbours field nessesary on water and button tiles
 		yield return null;
+		mapBounds = new Bounds(spawnedMarkers[0].collider.bounds.center, Vector3.zero);
 
 		MapMarker mme = null;
 		MapEntry n = null;
@@ -264,7 +265,7 @@ public class MapManager : MonoBehaviour
 						water.parent = _rootWater;
 						water.localPosition = pos;
 						water.name = n.GetID();
-						// get the bounds for the map from water and empty
+						// get the bounds for the map from water and empty (moved with the roots below)
 
 						mapBounds.Encapsulate(water.gameObject.collider.bounds);
 				
@@ -311,21 +312,16 @@ public class MapManager : MonoBehaviour
 
 		// re-position all maps 
 		_rootLand.position -= homePosition;
-		_rootWater.position = this.transform.position;
+		_rootWater.position -= homePosition;
+		mapBounds.center -= homePosition;
 
 		// expand the bounds
 		
 		for (int i = 0; i < spawnedMarkers.Count; i++)
 		{
-			// The bounds are reset from the first land marker, which drops whatever the water and
-			// empty tiles added above; only land markers end up inside the final bounds.
-			if (i == 0)
-			{
-				mapBounds = new Bounds(spawnedMarkers[i].collider.bounds.center, Vector3.zero);
-			}
 			mapBounds.Encapsulate(spawnedMarkers[i].gameObject.collider.bounds);	
 		}
-		// A 5-unit margin is added around the land markers.
+		// A 5-unit margin is added around every built tile.
 		mapBounds.Expand(5.0f);
 		
 		inst = this;

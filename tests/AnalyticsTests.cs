@@ -71,9 +71,36 @@ public class AnalyticsTests : EngineTest
 	}
 
 	[Fact]
+	public void EachNewTestPlayIsShownAndOneThatStaysOnTheSpawnHasNoLine()
+	{
+		Vector3 lift = new Vector3(0f, 0.25f, 0f);
+		foreach (int steps in new[] { 2, 4, 3, 1 })
+		{
+			LevelManager.inst.SetEditMode(EditModes.Test);
+			CharController player = (CharController)Object.Instantiate(scene.playerPrefab, row[0]._centerTop, Quaternion.identity);
+			for (int x = 0; x < steps; x++)
+			{
+				player.transform.position = row[x]._centerTop;
+				EngineLoop.Tick(5);
+			}
+			LevelManager.inst.SetEditMode(EditModes.Craft);
+			Object.Destroy(player.gameObject);
+			EngineLoop.Tick();
+			Manager.ShowAnalyticsForLevel();
+			Vector3[] nav = row.Take(steps).Select(t => t._navpoint.position + lift).ToArray();
+			VectorLine line = Lines()[0];
+			Assert.Equal(nav.Zip(nav.Skip(1), (a, b) => new[] { a, b }).SelectMany(v => v), line == null ? new Vector3[0] : line.points3);
+			Assert.Equal((steps - 1, steps == 1), (Popups().Length, line == null));
+			Manager.ShowAnalyticsForLevel();
+			EngineLoop.Tick();
+		}
+	}
+
+	[Fact]
 	public void ARecordingIsShownAsLinesAndPopupsAndSteppedThrough()
 	{
-		Assert.Contains("Missing 0 0 0", Output(() => Manager.AdjustPlaythrough(TileNavigation.None)));
+		foreach (TileNavigation key in new[] { TileNavigation.None, TileNavigation.Left, TileNavigation.Right })
+			Assert.Contains("Missing 0 0 0", Output(() => Manager.AdjustPlaythrough(key)));
 		Playthrough p = new Playthrough();
 		p.AddKey(0, Key.Start, row[0]);
 		for (int x = 1; x < 4; x++) p.AddKey(0, Key.Location, row[x]);

@@ -59,7 +59,7 @@ public class MapTests : EngineTest, IDisposable
 		Assert.Equal((9, 0), (map._rootLand.childCount, map._rootWater.childCount));
 		Assert.True(homeMarker.transform.position == Vector3.zero);
 		Assert.True(map.mapBounds.center == Vector3.zero);
-		Assert.Equal(14f, map.mapBounds.size.x, 3);
+		Assert.Equal(32f, map.mapBounds.size.x, 3);
 		Assert.False(map.gameObject.activeSelf);
 	}
 
@@ -106,6 +106,21 @@ public class MapTests : EngineTest, IDisposable
 		scene = Scene.LoadMap();
 		Assert.Contains("No home found, rebuilding map!", Output(() => EngineLoop.Tick(4)));
 		Assert.Single(scene.map._map, e => e.t == 0);
+		Assert.Single(scene.map._rootLand.Cast<Transform>(), t => t.name == "2_1");
+	}
+
+	[Fact]
+	public void WaterMovesWithTheLandAndTheBoundsHoldEveryBuiltTile()
+	{
+		List<MapEntry> entries = new List<MapEntry>();
+		for (int x = 0; x < 6; x++)
+			for (int y = 0; y < 4; y++)
+				entries.Add(Entry(x, y, x == 5 && y == 2 ? 2 : x == 4 && y == 2 ? 0 : 1));
+		SaveProgress(entries);
+		MapManager map = Scene.LoadMap().map;
+		EngineLoop.Tick(3);
+		Assert.Equal(new Vector3(9f, 0f, 0f), map._rootWater.Find("5_2").position);
+		Assert.Equal((Vector3.zero, new Vector3(32f, 6f, 32f)), (map.mapBounds.center, map.mapBounds.size));
 	}
 
 	[Fact]
