@@ -400,6 +400,7 @@ public class Scene
 		inventoryLine.lineSegments[0].localPosition = new Vector3(0f, 100f, 0f);
 		inventoryLine.vLine = Add<UISprite>("Line", inventoryLine.transform);
 		inventoryLine.arrows = new[] { New("Up", inventoryLine.transform), New("Down", inventoryLine.transform) };
+		foreach (GameObject arrow in inventoryLine.arrows) arrow.SetActive(false);
 		Activate(inventoryLine);
 
 		cycleOption = Add<UIControllerCycleOption>("CycleOption");

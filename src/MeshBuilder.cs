@@ -613,6 +613,7 @@ public class MeshBuilder : MonoBehaviour
             if (LevelManager.inst != null)
                 LevelManager.inst._selectedtiles.Clear();
             currentMeshLayer = layer;
+            for (int i = 0; i < _meshFilter.Count; i++) dirtyMeshes.Add(i);
     		BuildMesh();
 
             foreach (Tile t in _tiles)

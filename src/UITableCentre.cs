@@ -1,8 +1,10 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
 /// A table that lays its active children out top down in a column centred on it, each as tall as
-/// its widget.
+/// its widget, once the delay has passed (at least a frame, so children destroyed before then are
+/// gone).
 /// </summary>
 public class UITableCentre : MonoBehaviour
 {
@@ -10,6 +12,12 @@ public class UITableCentre : MonoBehaviour
 
 	public void Reposition(float delay)
 	{
+		StartCoroutine(RepositionAfter(delay));
+	}
+
+	IEnumerator RepositionAfter(float delay)
+	{
+		yield return new WaitForSeconds(delay);
 		float total = 0f;
 		foreach (Transform child in transform)
 		{

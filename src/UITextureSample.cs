@@ -31,4 +31,11 @@ public class UITextureSample : MonoBehaviour
 	{
 		tint = priority;
 	}
+
+	void OnClick()
+	{
+		LevelManager.inst.currentMeshID = materialId;
+		LevelManager.inst.lastMeshID = materialId;
+		keys.container.SetCurrentControl(keys);
+	}
 }

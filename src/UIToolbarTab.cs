@@ -28,4 +28,14 @@ public class UIToolbarTab : MonoBehaviour
 			toolbar.cachedTabItem = this;
 		}
 	}
+
+	void OnClick()
+	{
+		foreach (UIToolbarTab tab in toolbar.tabsList)
+		{
+			tab.highlight.SetActive(tab == this);
+		}
+		toolbar.cachedTabItem = this;
+		toolbar.PopulateSamples();
+	}
 }

@@ -114,6 +114,19 @@ public class EditorTests : EngineTest
 	}
 
 	[Fact]
+	public void TheRemainingErrorLineMovesToTheCentreAfterTheDelay()
+	{
+		scene.errors.AddError("A");
+		scene.errors.AddError("B");
+		EngineLoop.Tick();
+		Transform first = scene.errors.tableC.transform.GetChild(0), second = scene.errors.tableC.transform.GetChild(1);
+		Assert.Equal((15f, -15f), (first.localPosition.y, second.localPosition.y));
+		scene.errors.errors[0].timer = 0f;
+		EngineLoop.Tick(2);
+		Assert.Equal(0f, second.localPosition.y);
+	}
+
+	[Fact]
 	public void RemovingTilesTakesTheirMarkersAndPropsAlong()
 	{
 		Tile a = scene.AddTile(TileType.Normal, 0, 0), b = scene.AddTile(TileType.Normal, 1, 0);
@@ -174,6 +187,21 @@ public class EditorTests : EngineTest
 		Assert.True(a._layerOff && !a._collider.enabled);
 		mb.SetCurrentLayer(0);
 		Assert.True(!a._layerOff && a._collider.enabled);
+	}
+
+	[Fact]
+	public void ALayerSwitchAndBackShowsEachLayersOwnTiles()
+	{
+		scene.AddTile(TileType.Normal, 0, 0);
+		scene.AddTile(TileType.Normal, 1, 0);
+		EngineLoop.Tick(2);
+		MeshBuilder.inst.SetCurrentLayer(1);
+		scene.AddTile(TileType.Normal, 5, 5);
+		EngineLoop.Tick(2);
+		Assert.Equal(2, Triangles(0));
+		MeshBuilder.inst.SetCurrentLayer(0);
+		EngineLoop.Tick(2);
+		Assert.Equal(4, Triangles(0));
 	}
 
 	[Fact]
@@ -311,5 +339,21 @@ public class EditorTests : EngineTest
 		paint.PopulateSamples();
 		Assert.Equal(new[] { "Stone", "Cobbles" }, paint.samples.Where(s => s.gameObject.activeSelf).Select(s => s.description));
 		Assert.Same(paint.samples[0].keys, paint.container.currentControl);
+	}
+
+	[Fact]
+	public void ClickingATabOpensItAndASampleMakesItsPaintCurrent()
+	{
+		UIToolbarPaint paint = scene.paint;
+		paint.PopulateInitial();
+		paint.PopulateSamples();
+		paint.tabsList[2].SendMessage("OnClick");
+		Assert.Equal((paint.tabsList[2], true, false), (paint.cachedTabItem, paint.tabsList[2].highlight.activeSelf, paint.tabsList[1].highlight.activeSelf));
+		Assert.Equal(new[] { "Stone", "Cobbles" }, paint.samples.Where(s => s.gameObject.activeSelf).Select(s => s.description));
+		paint.samples[1].SendMessage("OnClick");
+		Assert.Equal((6, 6), (LevelManager.inst.currentMeshID, LevelManager.inst.lastMeshID));
+		Assert.Same(paint.samples[1].keys, paint.container.currentControl);
+		paint.PopulateSamples();
+		Assert.True(paint.samples[1].isCurrent && !paint.samples[0].isCurrent);
 	}
 }

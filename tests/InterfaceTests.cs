@@ -78,6 +78,15 @@ public class InterfaceTests : EngineTest
 	}
 
 	[Fact]
+	public void InventoryLineToAnOnScreenTargetShowsNoArrows()
+	{
+		scene.inventoryLine.charPanel.owner = Player();
+		Screen.height = 720;
+		scene.inventoryLine.Populate(new Vector3(0f, 50f, 0f));
+		Assert.False(scene.inventoryLine.arrows[0].activeSelf || scene.inventoryLine.arrows[1].activeSelf);
+	}
+
+	[Fact]
 	public void GameOverRowsShowCharactersAndTheTotalsBelow()
 	{
 		Player();
@@ -98,12 +107,10 @@ public class InterfaceTests : EngineTest
 	public void AckErrorSizesItselfTakesFocusAndClosesOnTimerOrCancel()
 	{
 		UIACKError ack = scene.ackError;
-		ack._label.width = 200;
-		ack._label.height = 30;
 		ack.ShowError("Connection lost", 1f);
 		Assert.Equal("Connection lost", ack._label.text);
 		EngineLoop.Tick();
-		Assert.Equal((280, 70, 280), (ack._backs[0].width, ack._backs[0].height, ack._backs[1].width));
+		Assert.Equal((230, 60, 230), (ack._backs[0].width, ack._backs[0].height, ack._backs[1].width));
 		Assert.True(ack._root.activeSelf && GamepadManager.inst.blockBack);
 		Assert.Same(ack.container, GamepadManager.inst.currentContainer);
 		EngineLoop.Tick(61);
@@ -112,10 +119,21 @@ public class InterfaceTests : EngineTest
 		ack.ShowError("Try again");
 		EngineLoop.Tick(2);
 		Assert.True(ack._cancel.activeSelf);
-		Assert.Equal(new Vector3(0f, 20f - 35f - 30f, 0f), ack._cancel.transform.localPosition);
+		Assert.Equal(new Vector3(0f, 20f - 30f - 30f, 0f), ack._cancel.transform.localPosition);
 		ack.Closse();
 		Assert.False(ack._root.activeSelf || ack._cancel.activeSelf);
 		Assert.Equal((IC.inst.masterID, (UIContainer)null), (GamepadManager.inst.backPlayer, GamepadManager.inst.currentContainer));
+	}
+
+	[Fact]
+	public void AckBoxForALongMessageIsWiderThanForAShortOne()
+	{
+		scene.ackError.ShowError("Try again", 1f);
+		EngineLoop.Tick();
+		int shortWidth = scene.ackError._backs[0].width;
+		scene.ackError.ShowError("The level could not be saved because the disk is full; free some space and try again.", 1f);
+		EngineLoop.Tick();
+		Assert.True(scene.ackError._backs[0].width > shortWidth);
 	}
 
 	[Fact]

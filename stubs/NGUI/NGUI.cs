@@ -1,6 +1,7 @@
 // Stand-in for the NGUI interface library: widgets keep what is set on them (text, colour, size,
-// depth, sprite name), UITable lays its children out in a column, TweenAlpha fades over time,
-// NGUITools.AddChild instantiates a prefab under a parent. Nothing is drawn. Not NGUI.
+// depth, sprite name), a label's localSize follows its text, UITable lays its children out in a
+// column, TweenAlpha fades over time, NGUITools.AddChild instantiates a prefab under a parent.
+// Nothing is drawn. Not NGUI.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,7 +14,7 @@ public class UIWidget : MonoBehaviour
 
 	public GameObject cachedGameObject { get { return gameObject; } }
 	public Transform cachedTransform { get { return transform; } }
-	public Vector2 localSize { get { return new Vector2(width, height); } }
+	public virtual Vector2 localSize { get { return new Vector2(width, height); } }
 	public float alpha { get { return color.a; } set { color.a = value; } }
 
 	public virtual void MarkAsChanged() { }
@@ -22,6 +23,19 @@ public class UIWidget : MonoBehaviour
 public class UILabel : UIWidget
 {
 	public string text = "";
+	public int fontSize = 20;
+
+	/// <summary>The printed size: glyphs half the font size wide, lines the font size tall.</summary>
+	public override Vector2 localSize
+	{
+		get
+		{
+			string[] lines = text.Split('\n');
+			int longest = 0;
+			foreach (string line in lines) longest = Mathf.Max(longest, line.Length);
+			return new Vector2(longest * fontSize / 2, lines.Length * fontSize);
+		}
+	}
 }
 
 public class UISprite : UIWidget
