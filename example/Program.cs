@@ -166,7 +166,7 @@ public static class Program
 			Adventure rated = AdventureManager.inst.adventuresMap[0];
 			rated.SetLevelRating(1);
 			AdventureRatings rating = AdventureManager.inst.ratings[0];
-			for (int i = 0; i < 300 && (rating.likes == 0 || !File.Exists(Path.Combine(Application.persistentDataPath, "m_lava.png"))); i++)
+			for (int i = 0; i < 1000 && (rating.likes == 0 || !File.Exists(Path.Combine(Application.persistentDataPath, "m_lava.png"))); i++)
 			{
 				EngineLoop.Tick();
 				Thread.Sleep(5);

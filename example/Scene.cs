@@ -211,7 +211,7 @@ public class Scene
 		errors.tableC = Add<UITableCentre>("Table", errors.transform);
 		UIEditorError error = Add<UIEditorError>("Error");
 		error.error = Add<UILabel>("Label", error.transform);
-		error.error.height = 30;
+		error.error.fontSize = 30;
 		errors.errorPrefab = Prefab(error);
 		Activate(errors);
 

@@ -256,12 +256,11 @@ public class FirstFilesTests : EngineTest
 			x.mouse = Child<UISprite>(x);
 			x.use = Child<UILabel>(x);
 		});
-		h.keyModifier.width = 40;
 		h.SetInfo("Shift", "arrows_LR", "Move");
-		Assert.Equal(("Shift +", 50, "arrows_LR", 50, 60), (h.keyModifier.text, h.keyModifierBack.width, h.mouse.spriteName, h.mouse.width, h.mouse.height));
+		Assert.Equal(("Shift +", 80, "arrows_LR", 50, 60), (h.keyModifier.text, h.keyModifierBack.width, h.mouse.spriteName, h.mouse.width, h.mouse.height));
 		Assert.Equal(new Vector3(26, -3, 0), h.use.transform.localPosition);
 		h.SetInfo("Ctrl", "arrows_UD", "Look");
-		Assert.Equal(("Ctrl +", 60, 50), (h.keyModifier.text, h.mouse.width, h.mouse.height));
+		Assert.Equal(("Ctrl +", 70, 60, 50), (h.keyModifier.text, h.keyModifierBack.width, h.mouse.width, h.mouse.height));
 		h.SetInfo("Alt", "mouse_left", "Pick");
 		Assert.Equal((50, 40), (h.mouse.width, h.mouse.height));
 		h.SetInfo("Tab", "", "Menu");

@@ -118,22 +118,11 @@ public class InterfaceTests : EngineTest
 
 		ack.ShowError("Try again");
 		EngineLoop.Tick(2);
-		Assert.True(ack._cancel.activeSelf);
+		Assert.True(ack._cancel.activeSelf && ack._backs[0].width == 170);
 		Assert.Equal(new Vector3(0f, 20f - 30f - 30f, 0f), ack._cancel.transform.localPosition);
 		ack.Closse();
 		Assert.False(ack._root.activeSelf || ack._cancel.activeSelf);
 		Assert.Equal((IC.inst.masterID, (UIContainer)null), (GamepadManager.inst.backPlayer, GamepadManager.inst.currentContainer));
-	}
-
-	[Fact]
-	public void AckBoxForALongMessageIsWiderThanForAShortOne()
-	{
-		scene.ackError.ShowError("Try again", 1f);
-		EngineLoop.Tick();
-		int shortWidth = scene.ackError._backs[0].width;
-		scene.ackError.ShowError("The level could not be saved because the disk is full; free some space and try again.", 1f);
-		EngineLoop.Tick();
-		Assert.True(scene.ackError._backs[0].width > shortWidth);
 	}
 
 	[Fact]

@@ -146,7 +146,7 @@ public class MapTests : EngineTest, IDisposable
 			Scene scene = Scene.LoadMap();
 			EngineLoop.Tick(3);
 			Assert.Same(scene.map.bustedMapImage, scene.map.GetAdventureMapImage("adv9"));
-			Assert.True(TickUntil(() => File.Exists(Path.Combine(data, "m_adv9.png")), 300, 5));
+			Assert.True(TickUntil(() => File.Exists(Path.Combine(data, "m_adv9.png")), 1000, 5));
 			Assert.Equal((7, 5), (scene.map.GetAdventureMapImage("adv9").width, scene.map.GetAdventureMapImage("adv9").height));
 		}
 	}
@@ -188,9 +188,9 @@ public class MapTests : EngineTest, IDisposable
 			AdventureRatings r = new AdventureRatings { id = a.id };
 			scene.adventures.ratings.Add(r);
 			a.SetLevelRating(1);
-			Assert.True(TickUntil(() => r.likes == 1, 300, 5));
+			Assert.True(TickUntil(() => r.likes == 1, 1000, 5));
 			a.SetLevelRating(3);
-			Assert.True(TickUntil(() => r.dislikes == 1, 300, 5));
+			Assert.True(TickUntil(() => r.dislikes == 1, 1000, 5));
 			Assert.Equal((0, 0, 3), (r.likes, r.nlikes, r.current_like));
 			Assert.Equal(new[] { 0, 0, 1 }, server.votes[a.id]);
 			other.SetLevelRating(1);

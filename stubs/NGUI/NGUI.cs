@@ -1,5 +1,5 @@
 // Stand-in for the NGUI interface library: widgets keep what is set on them (text, colour, size,
-// depth, sprite name), a label's localSize follows its text, UITable lays its children out in a
+// depth, sprite name), a label's size follows its text, UITable lays its children out in a
 // column, TweenAlpha fades over time, NGUITools.AddChild instantiates a prefab under a parent.
 // Nothing is drawn. Not NGUI.
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ public class UIWidget : MonoBehaviour
 
 	public GameObject cachedGameObject { get { return gameObject; } }
 	public Transform cachedTransform { get { return transform; } }
-	public virtual Vector2 localSize { get { return new Vector2(width, height); } }
+	public Vector2 localSize { get { return new Vector2(width, height); } }
 	public float alpha { get { return color.a; } set { color.a = value; } }
 
 	public virtual void MarkAsChanged() { }
@@ -22,18 +22,22 @@ public class UIWidget : MonoBehaviour
 
 public class UILabel : UIWidget
 {
-	public string text = "";
 	public int fontSize = 20;
+	string _text = "";
 
-	/// <summary>The printed size: glyphs half the font size wide, lines the font size tall.</summary>
-	public override Vector2 localSize
+	/// <summary>Setting the text sizes the label to it, as a label that resizes freely: glyphs
+	/// half the font size wide, lines the font size tall.</summary>
+	public string text
 	{
-		get
+		get { return _text; }
+		set
 		{
-			string[] lines = text.Split('\n');
+			_text = value;
+			string[] lines = (value ?? "").Split('\n');
 			int longest = 0;
 			foreach (string line in lines) longest = Mathf.Max(longest, line.Length);
-			return new Vector2(longest * fontSize / 2, lines.Length * fontSize);
+			width = longest * fontSize / 2;
+			height = lines.Length * fontSize;
 		}
 	}
 }
