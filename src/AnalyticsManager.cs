@@ -81,6 +81,8 @@ public class AnalyticsManager : MonoBehaviour {
 			
 			Playthrough playthrough = analytics.GetNewestPlaythrough(AdventureManager.inst.currentAdventure.id);
 			if(playthrough != null) {
+				// The cache is built from the field, so it takes the newest playthrough too.
+				this.playthrough = playthrough;
 				BuildCachedData();
 				
 				popups.Clear();
@@ -98,9 +100,9 @@ public class AnalyticsManager : MonoBehaviour {
 					Vector3 newPoint = Vector3.zero;
 					int n = 0;
 					for(int v=0; v<length; v++) {						
-						// Once the path has started, steps with a negative tid are skipped and add
-						// no point or popup.
-						if(n > 0 && cachedPlaydata[p][v].tid > -1) {
+						// Once the path has started, steps with a tid outside the built tile list
+						// are skipped and add no point or popup.
+						if(n > 0 && cachedPlaydata[p][v].tid > -1 && cachedPlaydata[p][v].tid < MeshBuilder.inst._tiles.Count) {
 							pathPoints[n++] = newPoint = MeshBuilder.inst._tiles[cachedPlaydata[p][v].tid]._navpoint.position;
 							AnalyticsPopup ap = (AnalyticsPopup)Instantiate(analyticsPopupPrefab, newPoint, Quaternion.identity);
 							if(ap != null) {

@@ -545,7 +545,8 @@ public class DragonController : MonoBehaviour
 			StartCoroutine(ToggleFireNow(extendSmoke));
 		}
 
-		StartCoroutine(RampFireLight(state));
+		StopCoroutine("RampFireLight");
+		StartCoroutine("RampFireLight", state);
 	}
 
 	private IEnumerator ToggleFireNow(bool extendSmoke)
@@ -565,8 +566,8 @@ public class DragonController : MonoBehaviour
 		{
 			fireLight.enabled = true;
 
-			// Each fire toggle starts a new ramp while older ramps can still be running, so both
-			// directions can act on the light at once.
+			// Each fire toggle stops the older ramp before this one starts, so only one direction
+			// acts on the light.
 			while (fireLight.intensity < 2)
 			{
 				fireLight.intensity += Time.deltaTime * 5;

@@ -73,10 +73,13 @@ public class EC_SelfDestruct : EnemyController
 				CharController target = explodeColliders[i].GetComponent<CharController>();
 				if(target != null)
 				{
-					// Knockback is applied only by the owner of each player, so each player is
-					// pushed once.
+					// Knockback and the explosion's damage are applied only by the owner of each
+					// player, so each player is pushed and hurt once.
 					if(target._pview.isMine)
+					{
 						target.KnockbackCharacter(target._transform.position - _transform.position, 2f);
+						TriggerDamage(target, explodeDamageMultiplier);
+					}
 				}
 			}
 			

@@ -268,10 +268,12 @@ public class EnemyMarker : Marker
             UIEnemyControlManager.inst.RefreshEnemy();
         }
 
-        // A new line is made on each selection; the previous one is stopped only when deselected,
-        // so repeated selects while selected leave old circles drawing.
+        // A new line is made on each selection; a previous one is stopped first, so a reselect
+        // leaves a single circle drawing.
         if(state && enemyPrefab != null)
         {
+            if(wakeupRadius != null)
+                wakeupRadius.StopDrawing3DAuto();
             // draw the wake of this enemy
             float size = enemyPrefab.awakeCollider.radius;
             // Twenty-six points give the circle its segment count.

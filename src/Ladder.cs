@@ -61,8 +61,11 @@ public class Ladder : MonoBehaviour {
                 currentHeight = counter;
                 if (counter > 3) {
                     // Each piece beyond three lowers the center by a quarter unit, so 5 pieces
-                    // give -0.5.
+                    // give -0.5; three or fewer keep it at 0.
                     capsuleCollider.center = new Vector3(capsuleCollider.center.x, (counter - 3) * -0.25f, capsuleCollider.center.z);
+                }
+                else {
+                    capsuleCollider.center = new Vector3(capsuleCollider.center.x, 0f, capsuleCollider.center.z);
                 }
                 if (counter < ladderPieces.Length) {
                     while (counter < ladderPieces.Length) {

@@ -130,10 +130,12 @@ public class MapManager : MonoBehaviour
 		}
 		else
 		{
-			// With no home the map is regenerated, which starts a new build; this one stops there.
+			// With no home the map is regenerated once, which starts a new build; this one stops
+			// there. A heightmap without a home pixel is not regenerated again.
 			yield return null;
 			Debug.LogError("No home found, rebuilding map!");
-			GenerateMap();
+			if (callCount++ == 0)
+				GenerateMap();
 			yield break;
 		}
 	

@@ -33,7 +33,7 @@ public class MarkerManager : MonoBehaviour
 		bool needsToSpawn = false;
 		// always destroy the preview whenever we are not holding the correct type
 		
-		if (spawnedMarkerPreview == null)
+		if (spawnedMarkerPreview == null || spawnedMarkerPreview.type != (LevelManager.inst.currentEditSubMode == EditSubModes.MarkerEnd ? "PlayerExit" : string.Empty))
 		{
 			needsToSpawn = true;
 		}

@@ -722,14 +722,14 @@ public class MeshBuilder : MonoBehaviour
 
         if (removeFromSelection)
             LevelManager.inst._selectedtiles.Remove(item);
-        // Meshes 0 to 2 share side faces in mesh 3, so removing one of them dirties mesh 3, and
-        // removing a mesh 3 tile dirties 0 to 2.
+        // Meshes 0 to 2 share side faces in mesh 3, so removing a tile of any of meshes 0 to 3
+        // dirties all four.
         dirtyMeshes.Add(item._meshID);
         if (item._meshID < 3)
         {
             dirtyMeshes.Add(3);
         }
-        else if (item._meshID == 3)
+        if (item._meshID <= 3)
         {
             dirtyMeshes.Add(0);
             dirtyMeshes.Add(1);
@@ -860,7 +860,7 @@ public class MeshBuilder : MonoBehaviour
             {
                 Tile tile = _tiles[h];
 
-                if (tile._visible && tile._layer == currentMeshLayer && dirtyMeshes.Contains(tile._meshID))
+                if (tile._visible && tile._layer == currentMeshLayer && dirtyMeshes.Contains(tile._obscure ? _meshFilter.Count - 1 : tile._meshID))
                 {
                     for (int v = 0; v < tile._quads.Count; v++)
                     {

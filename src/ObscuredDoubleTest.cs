@@ -41,9 +41,9 @@ public class ObscuredDoubleTest : MonoBehaviour
 
 		// calculate result percent progress
 		double result = allItems - winTicket;
-		// This logs progress 41.676854323% and 58.323145677% until finish, because after the
-		// subtraction winTicket holds the rest.
-		Debug.Log("Level progress: " + winTicket + "%, until finish: " + result + "%");
+		// This logs progress 58.323145677% and 41.676854323% until finish: after the subtraction
+		// winTicket holds the rest.
+		Debug.Log("Level progress: " + result + "%, until finish: " + winTicket + "%");
 
 		// resetting to 0 (regular double) to not confuse a player when he'll open Inspector
 		obscuredPreciseHealthBar = preciseHealthBar = 0;

@@ -14,7 +14,8 @@ public class TrapSpikes : TrapBase {
 	}
 
 	public override void SpringTrap() {
-		// Triggered
+		// Triggered; a retract still pending from an earlier spring is dropped first.
+		Go.killAllTweensWithTarget(_transform);
 		Go.to(_transform, 0.1f, new GoTweenConfig().localPosition(posTriggered, false));
 		// The 3-second delay keeps the spikes raised after the 0.1-second rise; retracting ends at
 		// 4 seconds.

@@ -21,6 +21,7 @@ public class UIHelpInfoKeyboard : MonoBehaviour {
 		}
 		else
 		{
+			keyModifier.cachedTransform.parent.gameObject.SetActive( true );
 			if( string.IsNullOrEmpty( mouseSprite ) )
 			{
 				keyModifier.text = string.Format( "{0}", left );
@@ -43,6 +44,7 @@ public class UIHelpInfoKeyboard : MonoBehaviour {
 		}
 		else
 		{
+			mouse.cachedGameObject.SetActive( true );
 			mouse.spriteName = mouseSprite;
 			
 			use.cachedTransform.localPosition = new Vector3( 26, -3, 0 );	

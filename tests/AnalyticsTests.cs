@@ -141,6 +141,15 @@ public class AnalyticsTests : EngineTest
 		EngineLoop.Tick();
 		Assert.True(Lines().All(l => l == null) && Popups().Length == 0);
 		Assert.Same(p, Manager.playthrough);
+		Playthrough newer = new Playthrough();
+		newer.AddKey(0, Key.Start, row[0]);
+		foreach (int x in new[] { 2, 3, 1, 2 }) newer.AddKey(0, Key.Location, row[x]);
+		newer.bits[4].tid = 99;
+		AnalyticsManager.analytics.AddPlaythrough(newer, false);
+		Manager.ShowAnalyticsForLevel();
+		Assert.Equal(new[] { nav[0], nav[2], nav[2], nav[3], nav[3], nav[1], nav[1], nav[1] }, Lines().Single().points3);
+		Manager.ShowAnalyticsForLevel();
+		EngineLoop.Tick();
 		Manager.CloseView();
 		Assert.Null(Manager.playthrough);
 

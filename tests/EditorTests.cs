@@ -143,6 +143,15 @@ public class EditorTests : EngineTest
 		Assert.Empty(scene.markers._markers);
 		Assert.Equal(new[] { b }, MeshBuilder.inst._tiles);
 		Assert.True(b._neighbours[6] == null);
+		Tile c = scene.AddTile(TileType.Normal, 4, 0);
+		scene.AddTile(TileType.Normal, 6, 0).PaintTile(2, 0);
+		c.PaintTile(1, 0);
+		MeshBuilder.inst.BuildMesh();
+		EngineLoop.Tick(2);
+		int sides = Triangles(3);
+		MeshBuilder.inst.RemoveTile(c);
+		EngineLoop.Tick(2);
+		Assert.Equal(sides - 8, Triangles(3));
 		LogicGate.activeGates.Add(new LogicGate());
 		MeshBuilder.inst.ClearLevelData();
 		EngineLoop.Tick(2);
@@ -174,6 +183,10 @@ public class EditorTests : EngineTest
 		mb.BuildMesh();
 		EngineLoop.Tick(2);
 		Assert.Equal((0, b._quads.Count(q => q._visible == Visibility.Full) * 2), (Triangles(5), Triangles(13)));
+		scene.AddTile(TileType.Normal, 3, 0).PaintTile(5, 0);
+		mb.BuildMesh();
+		EngineLoop.Tick(2);
+		Assert.Equal((10, b._quads.Count(q => q._visible == Visibility.Full) * 2), (Triangles(5), Triangles(13)));
 
 		Bounds world;
 		Assert.True(mb.GetWorldBounds(out world));

@@ -219,6 +219,7 @@ public class EnemyTests : EngineTest
 	{
 		CharController player = Player(3, 2);
 		EC_SelfDestruct bomb = Spawn<EC_SelfDestruct>("Bomb", 2, 2);
+		float health = player.health;
 		Color start = bomb._skinRenderer.material.color;
 		bomb.DamageUnit(100f, player);
 		Assert.True(bomb.invincible && bomb.blockInput);
@@ -231,6 +232,7 @@ public class EnemyTests : EngineTest
 		Assert.Equal(EnemyStates.Dead, bomb.CurrentAIState);
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Explosion(Clone)");
 		Assert.True(player.GetComponent<Rigidbody>().velocity.x > 0f);
+		Assert.Equal(health - bomb.GetDamageAmount() * bomb.explodeDamageMultiplier, player.health, 3);
 	}
 
 	[Fact]

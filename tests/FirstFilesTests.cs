@@ -183,7 +183,7 @@ public class FirstFilesTests : EngineTest
 	{
 		ObscuredDoubleTest t = Make<ObscuredDoubleTest>();
 		string log = Output(() => EngineLoop.Tick());
-		Assert.Contains("Level progress: 41.676854323%, until finish: 58.323145677%", log);
+		Assert.Contains("Level progress: 58.323145677%, until finish: 41.676854323%", log);
 		Assert.Equal(0.0, (double)t.obscuredPreciseHealthBar);
 		t.obscuredPreciseHealthBar = 99.9999999;
 		Assert.NotEqual(BitConverter.DoubleToInt64Bits(99.9999999), t.obscuredPreciseHealthBar.GetEncrypted());

@@ -107,6 +107,11 @@ public class MapTests : EngineTest, IDisposable
 		Assert.Contains("No home found, rebuilding map!", Output(() => EngineLoop.Tick(4)));
 		Assert.Single(scene.map._map, e => e.t == 0);
 		Assert.Single(scene.map._rootLand.Cast<Transform>(), t => t.name == "2_1");
+
+		FileIO.SaveData("tester_Progress.bytes", ZipHelper.CompressString("[]"));
+		scene = Scene.LoadMap();
+		scene.map.mapHeightmap.SetPixel(2, 1, new Color(0.5f, 0.4f, 0.2f));
+		Assert.Equal(3, Output(() => EngineLoop.Tick(10)).Split("Map generated!").Length);
 	}
 
 	[Fact]

@@ -47,6 +47,9 @@ public class MarkerTests : EngineTest
 		LevelManager.inst.currentEditSubMode = EditSubModes.MarkerEnd;
 		mm.UpdateHelper(grid[1, 2]);
 		Assert.Equal("PlayerExit", mm.spawnedMarkerPreview.type);
+		LevelManager.inst.currentEditSubMode = EditSubModes.None;
+		mm.UpdateHelper(grid[1, 2]);
+		Assert.Equal("", mm.spawnedMarkerPreview.type);
 	}
 
 	[Fact]
@@ -131,6 +134,9 @@ public class MarkerTests : EngineTest
 		Assert.Equal((m, true, true, "Goblin"), (EnemyMarker.current, m.selectedVisual.enabled, scene.enemyPanel.root.activeSelf, scene.enemyPanel.nameLabel.text));
 		Assert.True(m.wakeupRadius.isAutoDrawing);
 		Assert.Equal(4f, Vector3.Distance(m.transform.position, m.wakeupRadius.points3[5]), 3);
+		Vectrosity.VectorLine circle = m.wakeupRadius;
+		m.SetSelected(true);
+		Assert.True(!circle.isAutoDrawing && m.wakeupRadius.isAutoDrawing);
 
 		m.enemyData.behaviourType = BehaviourType.Patrol;
 		m.AddPathPosition(grid[2, 2]._centerTop);
@@ -187,7 +193,7 @@ public class MarkerTests : EngineTest
 		Assert.Equal(4, ladder.ladderPieces.Count(p => p.activeSelf));
 		low.GrowHeight(1.5f);
 		EngineLoop.Tick();
-		Assert.Equal((1, 1f), (ladder.currentHeight, ladder.capsuleCollider.height));
+		Assert.Equal((1, 1f, 0f), (ladder.currentHeight, ladder.capsuleCollider.height, ladder.capsuleCollider.center.y));
 		Assert.Equal(1, ladder.ladderPieces.Count(p => p.activeSelf));
 
 		StepPiece step = new GameObject("Step").AddComponent<StepPiece>();
