@@ -58,15 +58,15 @@ public class Side
 		float inset = _type == TileSideType.Beveled ? width - bevelWidth : width;
 		bottom = centerBottom.y;
 		this.top = top;
-		Vector3 b = centerBottom;
-		Vector3 t = new Vector3(centerBottom.x, top, centerBottom.z);
+		Vector3 bottomCentre = centerBottom;
+		Vector3 topCentre = new Vector3(centerBottom.x, top, centerBottom.z);
 
 		Quad q = new Quad(owner);
 		q.face = face;
-		q.p1 = b + outward * width - along * width;
-		q.p2 = b + outward * width + along * width;
-		q.p3 = t + outward * inset + along * inset;
-		q.p4 = t + outward * inset - along * inset;
+		q.p1 = bottomCentre + outward * width - along * width;
+		q.p2 = bottomCentre + outward * width + along * width;
+		q.p3 = topCentre + outward * inset + along * inset;
+		q.p4 = topCentre + outward * inset - along * inset;
 		_quads = new List<Quad>();
 		_quads.Add(q);
 		Apply();
@@ -101,9 +101,9 @@ public class Side
 	/// <summary>
 	/// Shows the wall quad again from the bottom up to the given share of the tile's height.
 	/// </summary>
-	public void ReHeightSide2(float height, int mode)
+	public void ReHeightSide2(float height, int quadIndex)
 	{
-		Quad q = _quads[mode];
+		Quad q = _quads[quadIndex];
 		q.p1.y = bottom;
 		q.p2.y = bottom;
 		q.p3.y = bottom + (top - bottom) * height;
@@ -114,9 +114,9 @@ public class Side
 	/// <summary>
 	/// Drops the wall quad's bottom the given amount below the tile's bottom.
 	/// </summary>
-	public void DropBottomSB(int mode, float amount, Tile tile, bool flag)
+	public void DropBottomSB(int quadIndex, float amount, Tile tile, bool flag)
 	{
-		_quads[mode].p1.y = tile._centerBottom.y - amount;
-		_quads[mode].p2.y = tile._centerBottom.y - amount;
+		_quads[quadIndex].p1.y = tile._centerBottom.y - amount;
+		_quads[quadIndex].p2.y = tile._centerBottom.y - amount;
 	}
 }

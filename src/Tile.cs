@@ -187,10 +187,10 @@ public class Tile : MonoBehaviour {
 		else if(_Type == TileType.Water)
 		{
 			PaintTile(MeshBuilder.inst.waterMeshID, 0, true);
-			BoxCollider b = GetComponent<BoxCollider>();
-			if(b != null)
+			BoxCollider box = GetComponent<BoxCollider>();
+			if(box != null)
 			{
-				b.center = new Vector3(0f, 0f, 0f);
+				box.center = new Vector3(0f, 0f, 0f);
 			}
 		}
 
@@ -385,10 +385,10 @@ public class Tile : MonoBehaviour {
 		else if(_Type == TileType.Water)
 		{
 			PaintTile(MeshBuilder.inst.waterMeshID, 0, true);
-			BoxCollider b = GetComponent<BoxCollider>();
-			if(b != null)
+			BoxCollider box = GetComponent<BoxCollider>();
+			if(box != null)
 			{
-				b.center = new Vector3(0f, 0f, 0f);
+				box.center = new Vector3(0f, 0f, 0f);
 			}
 		}
 
@@ -450,14 +450,14 @@ public class Tile : MonoBehaviour {
 
 				if(!_block.justTop && !_noSides && _Type == TileType.Normal)
 				{
-					Side test = new Side(this);
-					_sides[0] = test.Create(TileSideType.Beveled, TileFace.Front, _centerBottom, _centerTop.y, width, bevelWidth);
-					test = new Side(this);
-					_sides[1] = test.Create(TileSideType.Beveled, TileFace.Right, _centerBottom, _centerTop.y, width, bevelWidth);
-					test = new Side(this);
-					_sides[2] = test.Create(TileSideType.Beveled, TileFace.Back, _centerBottom, _centerTop.y, width, bevelWidth);
-					test = new Side(this);
-					_sides[3] = test.Create(TileSideType.Beveled, TileFace.Left, _centerBottom, _centerTop.y, width, bevelWidth);
+					Side newSide = new Side(this);
+					_sides[0] = newSide.Create(TileSideType.Beveled, TileFace.Front, _centerBottom, _centerTop.y, width, bevelWidth);
+					newSide = new Side(this);
+					_sides[1] = newSide.Create(TileSideType.Beveled, TileFace.Right, _centerBottom, _centerTop.y, width, bevelWidth);
+					newSide = new Side(this);
+					_sides[2] = newSide.Create(TileSideType.Beveled, TileFace.Back, _centerBottom, _centerTop.y, width, bevelWidth);
+					newSide = new Side(this);
+					_sides[3] = newSide.Create(TileSideType.Beveled, TileFace.Left, _centerBottom, _centerTop.y, width, bevelWidth);
 				}
 			}
 			else
@@ -474,32 +474,32 @@ public class Tile : MonoBehaviour {
 
 				if(!_block.justTop && !_noSides && _Type == TileType.Normal)
 				{
-					Side test = new Side(this);
-					_sides[0] = test.Create(_neighboursWater[0] ? TileSideType.Beveled : TileSideType.Normal, TileFace.Front, _centerBottom, _height, width, bevelWidth);
-					test = new Side(this);
-					_sides[1] = test.Create(_neighboursWater[2] ? TileSideType.Beveled : TileSideType.Normal, TileFace.Right, _centerBottom, _height, width, bevelWidth);
-					test = new Side(this);
-					_sides[2] = test.Create(_neighboursWater[4] ? TileSideType.Beveled : TileSideType.Normal, TileFace.Back, _centerBottom, _height, width, bevelWidth);
-					test = new Side(this);
-					_sides[3] = test.Create(_neighboursWater[6] ? TileSideType.Beveled : TileSideType.Normal, TileFace.Left, _centerBottom, _height, width, bevelWidth);
+					Side newSide = new Side(this);
+					_sides[0] = newSide.Create(_neighboursWater[0] ? TileSideType.Beveled : TileSideType.Normal, TileFace.Front, _centerBottom, _height, width, bevelWidth);
+					newSide = new Side(this);
+					_sides[1] = newSide.Create(_neighboursWater[2] ? TileSideType.Beveled : TileSideType.Normal, TileFace.Right, _centerBottom, _height, width, bevelWidth);
+					newSide = new Side(this);
+					_sides[2] = newSide.Create(_neighboursWater[4] ? TileSideType.Beveled : TileSideType.Normal, TileFace.Back, _centerBottom, _height, width, bevelWidth);
+					newSide = new Side(this);
+					_sides[3] = newSide.Create(_neighboursWater[6] ? TileSideType.Beveled : TileSideType.Normal, TileFace.Left, _centerBottom, _height, width, bevelWidth);
 				}
 			}
 			break;
 		}
 
-		Side tbuilder = null;
+		Side side = null;
 		for(int i = 0; i < _sides.Length; i ++)
 		{
-			tbuilder = _sides[i];
-			if(tbuilder != null)
+			side = _sides[i];
+			if(side != null)
 			{
 				// Only sides whose visibility is not the enum default add their quads to the
 				// tile's quad list.
-				if(tbuilder._visible != default(Visibility))
+				if(side._visible != default(Visibility))
 				{
-					for(int y = 0; y < tbuilder._quads.Count; y ++)
+					for(int y = 0; y < side._quads.Count; y ++)
 					{
-						_quads.Add(tbuilder._quads[y]);
+						_quads.Add(side._quads[y]);
 					}
 				}
 			}
@@ -577,13 +577,13 @@ public class Tile : MonoBehaviour {
 			}
 			break;
 		}
-		foreach(Side tbuilder in _sides)
+		foreach(Side side in _sides)
 		{
-			if(tbuilder != null)
+			if(side != null)
 			{
-				if(tbuilder._visible != default(Visibility))
+				if(side._visible != default(Visibility))
 				{
-					foreach(Quad q in tbuilder._quads)
+					foreach(Quad q in side._quads)
 					{
 						_quads.Add(q);
 					}
@@ -702,13 +702,13 @@ public class Tile : MonoBehaviour {
 						// The opposite slot is four steps round the ring: slot 1 gives 5, slot 6
 						// gives 10 - 8 = 2. The link is written both ways so the other tile sees
 						// this one too.
-						int trueID = i + 4;
-						if(trueID > 7)
+						int oppositeSlot = i + 4;
+						if(oppositeSlot > 7)
 						{
-							trueID -= 8;
+							oppositeSlot -= 8;
 						}
 						_neighbours[i] = t;
-						t.SetNeighbour(trueID, this);
+						t.SetNeighbour(oppositeSlot, this);
 					}
 					else
 					{
@@ -750,13 +750,13 @@ public class Tile : MonoBehaviour {
 					Tile t = hit.collider.GetComponent<Tile>();
 					if(t != null && t._layer == _layer && t._Type != TileType.Bridge && t._Type != TileType.Steps)
 					{
-						int trueID = i + 4;
-						if(trueID > 7)
+						int oppositeSlot = i + 4;
+						if(oppositeSlot > 7)
 						{
-							trueID -= 8;
+							oppositeSlot -= 8;
 						}
 						_neighbours[i] = t;
-						t.SetNeighbour(trueID, this);
+						t.SetNeighbour(oppositeSlot, this);
 					}
 					else
 					{
@@ -784,13 +784,13 @@ public class Tile : MonoBehaviour {
 					{
 
 						int i = TileHelper.GetNeighbourID(_centerTop, t._centerTop);
-						int trueID = i + 4;
-						if(trueID > 7)
+						int oppositeSlot = i + 4;
+						if(oppositeSlot > 7)
 						{
-							trueID -= 8;
+							oppositeSlot -= 8;
 						}
 						_neighbours[i] = t;
-						t.SetNeighbour(trueID, this);
+						t.SetNeighbour(oppositeSlot, this);
 						foundCount++;
 					}
 					else
@@ -834,13 +834,13 @@ public class Tile : MonoBehaviour {
 					if(t != null && t._layer == _layer)
 					{
 
-						int trueID = i + 4;
-						if(trueID > 7)
+						int oppositeSlot = i + 4;
+						if(oppositeSlot > 7)
 						{
-							trueID -= 8;
+							oppositeSlot -= 8;
 						}
 						_noJump[i] = true;
-						t._noJump[trueID] = true;
+						t._noJump[oppositeSlot] = true;
 					}
 				}
 			}
@@ -931,21 +931,21 @@ public class Tile : MonoBehaviour {
 			// further round the four sides: 0 pairs with 2, 1 with 3, 2 with 0, 3 with 1.
 			if(_neighbours[i * 2] != null)
 			{
-				int selfProp = -1;
+				int facingSide = -1;
 				if(i >= 2)
 				{
-					selfProp = i - 2;
+					facingSide = i - 2;
 				}
 				else if(i == 0)
 				{
-					selfProp = 2;
+					facingSide = 2;
 				}
 				else
 				{
-					selfProp = 3;
+					facingSide = 3;
 				}
 
-				if(_neighbours[i * 2]._sides[selfProp] == null)
+				if(_neighbours[i * 2]._sides[facingSide] == null)
 				{
 					continue;
 				}
@@ -958,9 +958,9 @@ public class Tile : MonoBehaviour {
 						if(_sides[i] != null)
 						{
 							_sides[i].UpdateVisibility(Visibility.Partial, _sideType, _centerBottom.y);
-							if(_neighbours[i*2]._sides[selfProp] != null)
+							if(_neighbours[i*2]._sides[facingSide] != null)
 							{
-								_neighbours[i*2]._sides[selfProp].UpdateVisibility(Visibility.Partial, _neighbours[i*2]._sideType, _neighbours[i*2]._centerBottom.y);
+								_neighbours[i*2]._sides[facingSide].UpdateVisibility(Visibility.Partial, _neighbours[i*2]._sideType, _neighbours[i*2]._centerBottom.y);
 							}
 						}
 						else
@@ -981,9 +981,9 @@ public class Tile : MonoBehaviour {
 								cutoff = _centerTop.y;
 							}
 							_sides[i].UpdateVisibility(Visibility.Partial, _sideType, _centerBottom.y);
-							if(_neighbours[i*2]._sides[selfProp] != null)
+							if(_neighbours[i*2]._sides[facingSide] != null)
 							{
-								_neighbours[i*2]._sides[selfProp].UpdateVisibility(Visibility.Full, _neighbours[i*2]._sideType, cutoff);
+								_neighbours[i*2]._sides[facingSide].UpdateVisibility(Visibility.Full, _neighbours[i*2]._sideType, cutoff);
 							}
 						}
 						else if(_centerBottom.y <= _neighbours[i*2]._centerBottom.y && _centerTop.y >= _neighbours[i*2]._centerTop.y)
@@ -994,9 +994,9 @@ public class Tile : MonoBehaviour {
 								cutoff = _neighbours[i*2]._centerTop.y;
 							}
 							_sides[i].UpdateVisibility(Visibility.Full, _sideType, cutoff);
-							if(_neighbours[i*2]._sides[selfProp] != null)
+							if(_neighbours[i*2]._sides[facingSide] != null)
 							{
-								_neighbours[i*2]._sides[selfProp].UpdateVisibility(Visibility.Partial, _neighbours[i*2]._sideType, _centerBottom.y);
+								_neighbours[i*2]._sides[facingSide].UpdateVisibility(Visibility.Partial, _neighbours[i*2]._sideType, _centerBottom.y);
 							}
 						}
 					}
@@ -1004,7 +1004,7 @@ public class Tile : MonoBehaviour {
 				else
 				{
 					_sides[i].UpdateVisibility(Visibility.Full, _sideType, _centerBottom.y);
-					_neighbours[i*2]._sides[selfProp].UpdateVisibility(Visibility.Full, _neighbours[i*2]._sideType, _neighbours[i*2]._centerBottom.y);
+					_neighbours[i*2]._sides[facingSide].UpdateVisibility(Visibility.Full, _neighbours[i*2]._sideType, _neighbours[i*2]._centerBottom.y);
 				}
 			}
 			else

@@ -32,11 +32,11 @@ public class Triangle {
 	public Vector3 GetNormal() {
 		// hasNormal is never set, so the normal is recomputed on every call.
 		if(!hasNormal) {
-			Vector3 D1 = p2 - p1;
-			Vector3 D2 = p3 - p1;
-			Vector3 Dcross = Vector3.Cross(D1,D2);
+			Vector3 edge1 = p2 - p1;
+			Vector3 edge2 = p3 - p1;
+			Vector3 cross = Vector3.Cross(edge1,edge2);
 			
-			normal = Dcross.normalized;
+			normal = cross.normalized;
 		}
 
 		return normal;
