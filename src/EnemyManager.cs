@@ -74,7 +74,7 @@ public class EnemyManager : MonoBehaviour
 		MarkerManager.inst.DestroyMarker(marker);
 	}
 
-	public void ClearVectrocityPath()
+	public void ClearVectrosityPath()
 	{
 		if (pathLine != null)
 		{
@@ -84,9 +84,9 @@ public class EnemyManager : MonoBehaviour
 		pathWaypoints = new Vector3[0];
 	}
 
-	public void DrawVectrocityPath(Vector3[] linePoints, Vector3[] waypoints)
+	public void DrawVectrosityPath(Vector3[] linePoints, Vector3[] waypoints)
 	{
-		ClearVectrocityPath();
+		ClearVectrosityPath();
 		pathLine = new VectorLine("PatrolPath", linePoints, pathMaterial, 2f);
 		pathLine.Draw3DAuto();
 		pathWaypoints = waypoints;

@@ -169,22 +169,22 @@ public class EnemyMarker : Marker
             else if (enemyName == "随机\0\0\0\0")
             {
                 // Random mob
-                List<EnemyMarker> foundRandomMobs = new List<EnemyMarker>((IEnumerable<EnemyMarker>)EnemyManager.inst._allEnemies[enemyType.ToString()]);
+                List<EnemyMarker> foundRandomMobs = new List<EnemyMarker>(EnemyManager.inst._allEnemies[enemyType.ToString()]);
                 // Other random markers are removed so a random marker never picks itself or
                 // another random entry.
                 foundRandomMobs.RemoveAll(p => p.enemyName == "随机\0\0\0\0");
                 // If no concrete marker of this type remains, the count is zero and the indexing
                 // below throws.
-                int item2 = UnityEngine.Random.Range(0, foundRandomMobs.Count);
-                Debug.Log("R: " + item2 + "From type: " + enemyType);
-                EnemyMarker useMob = foundRandomMobs[item2];
+                int randomIndex = UnityEngine.Random.Range(0, foundRandomMobs.Count);
+                Debug.Log("R: " + randomIndex + "From type: " + enemyType);
+                EnemyMarker useMob = foundRandomMobs[randomIndex];
                 if(useMob != null)
                 {
                     if (useMob.enemyPrefab != null)
                     {
-                        string mob_pre = useMob.enemyPrefab.gameObject.name;
-                        object[] @params = new object[] { arrayIndex, UnityEngine.Random.Range(-2, 2), false };
-                        NM.inst.Instantiate(mob_pre, transform.position, Quaternion.Euler(0, UnityEngine.Random.Range(0f, 360f), 0), @params);
+                        string prefabName = useMob.enemyPrefab.gameObject.name;
+                        object[] values = new object[] { arrayIndex, UnityEngine.Random.Range(-2, 2), false };
+                        NM.inst.Instantiate(prefabName, transform.position, Quaternion.Euler(0, UnityEngine.Random.Range(0f, 360f), 0), values);
                     }
                     else
                     {
@@ -260,7 +260,7 @@ public class EnemyMarker : Marker
         if (!state)
         {
             UIEnemyControlManager.inst.Show(false);
-            EnemyManager.inst.ClearVectrocityPath();
+            EnemyManager.inst.ClearVectrosityPath();
         }
 
         if (state)
@@ -403,7 +403,7 @@ public class EnemyMarker : Marker
                 positionsPoint[i] += offset;
             }
 
-            EnemyManager.inst.DrawVectrocityPath(positionsPoint.ToArray(), positions.ToArray());
+            EnemyManager.inst.DrawVectrosityPath(positionsPoint.ToArray(), positions.ToArray());
         }
         else
         {

@@ -1,5 +1,5 @@
 /// <summary>
-/// A saved record of AdventureData.
+/// One saved entry of an AdventureData list.
 /// </summary>
 public class EnemyMarkerData
 {

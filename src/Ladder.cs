@@ -9,15 +9,15 @@ public class Ladder : MonoBehaviour {
     public int currentHeight;
     public Transform origin;
     public CapsuleCollider capsuleCollider;
-    LayerMask lm;
+    LayerMask tileMask;
     void Awake() {
-        lm = 1 << LayerMask.NameToLayer("Tile");
+        tileMask = 1 << LayerMask.NameToLayer("Tile");
     }
 
     void Start() {
         if (LevelManager.inst != null) {
             // The Contains check keeps the ladder registered for rebuilds only once.
-            if (LevelManager.inst._itemsToRebuild.Contains(gameObject) == false) {
+            if (!LevelManager.inst._itemsToRebuild.Contains(gameObject)) {
                 LevelManager.inst._itemsToRebuild.Add(gameObject);
             }
         }
@@ -45,7 +45,7 @@ public class Ladder : MonoBehaviour {
             RaycastHit hit;
             // If no Tile surface lies within 20 units, the pieces and collider keep their previous
             // state.
-            if (Physics.Raycast(new Ray(origin.position, Vector3.down), out hit, 20, lm)) {
+            if (Physics.Raycast(new Ray(origin.position, Vector3.down), out hit, 20, tileMask)) {
                 float dist = origin.position.y - hit.point.y;
                 // Each piece spans half a unit, clamped to 1..10 pieces; a 2.3 drop gives 4.6,
                 // rounded to 5. ladderPieces needs at least that many entries.

@@ -151,11 +151,11 @@ public class MarkerManager : MonoBehaviour
 	// marker management
 	// ************************************************************************************************************
 	
-	public void CacheMaterials(Marker go)
+	public void CacheMaterials(Marker marker)
 	{
 		// store a copy of the materials on the prefab
 		_tempMaterials.Clear();
-		Renderer[] rs = go.GetComponentsInChildren<Renderer>();
+		Renderer[] rs = marker.GetComponentsInChildren<Renderer>();
 		if (rs.Length > 0)
 		{
 			for(int i = 0; i < rs.Length; i++)
@@ -238,11 +238,11 @@ public class MarkerManager : MonoBehaviour
 	{
 
 		Marker m = null;
-		Marker go = GetMarkerObject(type);
-		if (go != null)
+		Marker prefab = GetMarkerObject(type);
+		if (prefab != null)
 		{
 			// creat a new one usion the prfab as a template
-			m = (Marker)Instantiate(go, targetTile._centerTop, Quaternion.identity);
+			m = (Marker)Instantiate(prefab, targetTile._centerTop, Quaternion.identity);
 			if (m != null)
 			{ 
 				// add our marker to the marker list
@@ -286,7 +286,7 @@ public class MarkerManager : MonoBehaviour
 				}
 				else
 				{
-					Debug.LogError("Failed to fetch prop of type: " + type.ToString());
+					Debug.LogError("Failed to fetch prop of type: " + type);
 				}
 			}
 		}

@@ -74,7 +74,7 @@ public class MeshBuilder : MonoBehaviour
                 // recreated below.
                 if (go.name != "WaterDirtMesh")
                 {
-                    Destroy(transform.GetChild(o).gameObject);
+                    Destroy(go);
                 }
             }
         }
@@ -293,7 +293,7 @@ public class MeshBuilder : MonoBehaviour
         List<Quad> quadsToAdd = new List<Quad>();
         // Tiles grouped by strip priority; the loop below walks priorities 9 down to 0, and
         // priorities of 10 or more never get strips.
-        SortedDictionary<int, List<Tile>> priQuads = new SortedDictionary<int, List<Tile>>();
+        SortedDictionary<int, List<Tile>> tilesByPriority = new SortedDictionary<int, List<Tile>>();
         for (int i = 0; i < _tiles.Count;i++ )
         {
             Tile t = _tiles[i];
@@ -304,32 +304,32 @@ public class MeshBuilder : MonoBehaviour
                     int priority = (int)ThemeManager.inst.currentTheme.meshMaterials[t._meshID].stripPriority;
                     MaterialCategories cat = ThemeManager.inst.currentTheme.meshMaterials[t._meshID].category;
 
-                    if (cat == category && priority < 10)
+                    if (cat == category && priority < (int)MeshPriotiry.None)
                     {
                         
-                        if (!priQuads.ContainsKey(priority))
+                        if (!tilesByPriority.ContainsKey(priority))
                         {
-                            priQuads.Add(priority, new List<Tile>());
+                            tilesByPriority.Add(priority, new List<Tile>());
                         }
-                        priQuads[priority].Add(t);
+                        tilesByPriority[priority].Add(t);
                     }
                 }
             }
         }
 
-        if (priQuads.Count > 0)
+        if (tilesByPriority.Count > 0)
         {
             for (int k = 9; k >= 0; k--)
             {
-                if (priQuads.ContainsKey(k))
+                if (tilesByPriority.ContainsKey(k))
                 {
-                    foreach (Tile t in priQuads[k])
+                    foreach (Tile t in tilesByPriority[k])
                     {
                         if (t._Type == TileType.Solid)
                         {
                             MaterialCategories cat = ThemeManager.inst.currentTheme.meshMaterials[t._meshID].category;
                             MeshPriotiry pri = ThemeManager.inst.currentTheme.meshMaterials[t._meshID].stripPriority;
-                            if ((int)pri < 10)
+                            if (pri < MeshPriotiry.None)
                             {
                                 bool hasAQuadWithinSelection = false;
                                 int quadCount = 0;
@@ -483,52 +483,52 @@ public class MeshBuilder : MonoBehaviour
                 }
             }
         }
-        Quad ques = null;
+        Quad quad = null;
 
         int c = 0;
         // Every strip quad takes four unshared vertices; e.g. 10 strips give 40 vertices and 60
         // triangle indices.
-        int tileQuadCount = quadsToAdd.Count * 4;
-        Vector3[] vertss = new Vector3[tileQuadCount];
-        Vector2[] uvxs = new Vector2[tileQuadCount];
-        Vector3[] normss = new Vector3[tileQuadCount];
-        Color32[] colorss = new Color32[tileQuadCount];
-        List<int> trianglesx = new List<int>();
+        int vertexCount = quadsToAdd.Count * 4;
+        Vector3[] vertices = new Vector3[vertexCount];
+        Vector2[] uvs = new Vector2[vertexCount];
+        Vector3[] normals = new Vector3[vertexCount];
+        Color32[] colors = new Color32[vertexCount];
+        List<int> triangles = new List<int>();
 
         for (int i = 0; i < quadsToAdd.Count; i++)
         {
-            ques = quadsToAdd[i];
-            vertss[c] = ques.p1;
-            trianglesx.Add(c);
-            int p1 = ques.v1 = c;
-            uvxs[c] = ques.uv1;
-            normss[c] = ques.GetNormal();
-            colorss[c] = ques.col1;
+            quad = quadsToAdd[i];
+            vertices[c] = quad.p1;
+            triangles.Add(c);
+            int p1 = quad.v1 = c;
+            uvs[c] = quad.uv1;
+            normals[c] = quad.GetNormal();
+            colors[c] = quad.col1;
             c++;
-            vertss[c] = ques.p2;
-            trianglesx.Add(c);
-            int p2 = ques.v2 = c;
-            uvxs[c] = ques.uv2;
-            normss[c] = ques.GetNormal();
-            colorss[c] = ques.col2;
+            vertices[c] = quad.p2;
+            triangles.Add(c);
+            int p2 = quad.v2 = c;
+            uvs[c] = quad.uv2;
+            normals[c] = quad.GetNormal();
+            colors[c] = quad.col2;
             c++;
-            vertss[c] = ques.p3;
-            trianglesx.Add(c);
-            int p3 = ques.v3 = c;
-            uvxs[c] = ques.uv3;
-            normss[c] = ques.GetNormal();
-            colorss[c] = ques.col3;
+            vertices[c] = quad.p3;
+            triangles.Add(c);
+            int p3 = quad.v3 = c;
+            uvs[c] = quad.uv3;
+            normals[c] = quad.GetNormal();
+            colors[c] = quad.col3;
             c++;
             // Each quad becomes triangles (p1,p2,p3) and (p3,p4,p1).
-            trianglesx.Add(p3);
-            vertss[c] = ques.p4;
-            trianglesx.Add(c);
-            int p4 = ques.v4 = c;
-            uvxs[c] = ques.uv4;
-            normss[c] = ques.GetNormal();
-            colorss[c] = ques.col4;
+            triangles.Add(p3);
+            vertices[c] = quad.p4;
+            triangles.Add(c);
+            int p4 = quad.v4 = c;
+            uvs[c] = quad.uv4;
+            normals[c] = quad.GetNormal();
+            colors[c] = quad.col4;
             c++;
-            trianglesx.Add(p1);
+            triangles.Add(p1);
 
         }
 
@@ -552,11 +552,11 @@ public class MeshBuilder : MonoBehaviour
         if (meshID > -1)
         {
             _meshFilter[meshID].mesh.Clear();
-            _meshFilter[meshID].mesh.vertices = vertss;
-            _meshFilter[meshID].mesh.triangles = trianglesx.ToArray();
-            _meshFilter[meshID].mesh.uv = uvxs;
-            _meshFilter[meshID].mesh.normals = normss;
-            _meshFilter[meshID].mesh.colors32 = colorss;
+            _meshFilter[meshID].mesh.vertices = vertices;
+            _meshFilter[meshID].mesh.triangles = triangles.ToArray();
+            _meshFilter[meshID].mesh.uv = uvs;
+            _meshFilter[meshID].mesh.normals = normals;
+            _meshFilter[meshID].mesh.colors32 = colors;
         }
         else
         {
@@ -887,16 +887,13 @@ public class MeshBuilder : MonoBehaviour
                                 }
                             }
 
-                            int qcID = 0;
-
                             // Reversed quads are written starting at p2, giving triangles
                             // (p2,p3,p4) and (p4,p1,p2) so the winding flips.
                             if (!q.reverseWind)
                             {
                                 vertsNew[id][vertCounter[id]] = q.p1;
                                 tri[id].Add(vertCounter[id]);
-                                qcID = q.v1 = vertCounter[id];
-                                int p1 = qcID;
+                                int p1 = q.v1 = vertCounter[id];
                                 uvNew[id][vertCounter[id]] = q.uv1;
                                 normalsNew[id][vertCounter[id]] = q.GetNormal();
                                 colorsNew[id][vertCounter[id]] = q.col1;
@@ -904,8 +901,7 @@ public class MeshBuilder : MonoBehaviour
 
                                 vertsNew[id][vertCounter[id]] = q.p2;
                                 tri[id].Add(vertCounter[id]);
-                                qcID = q.v2 = vertCounter[id];
-                                int p2 = qcID;
+                                int p2 = q.v2 = vertCounter[id];
                                 uvNew[id][vertCounter[id]] = q.uv2;
                                 normalsNew[id][vertCounter[id]] = q.GetNormal();
                                 colorsNew[id][vertCounter[id]] = q.col2;
@@ -913,8 +909,7 @@ public class MeshBuilder : MonoBehaviour
 
                                 vertsNew[id][vertCounter[id]] = q.p3;
                                 tri[id].Add(vertCounter[id]);
-                                qcID = q.v3 = vertCounter[id];
-                                int p3 = qcID;
+                                int p3 = q.v3 = vertCounter[id];
                                 uvNew[id][vertCounter[id]] = q.uv3;
                                 normalsNew[id][vertCounter[id]] = q.GetNormal();
                                 colorsNew[id][vertCounter[id]] = q.col3;
@@ -924,8 +919,7 @@ public class MeshBuilder : MonoBehaviour
                                 vertsNew[id][vertCounter[id]] = q.p4;
                                 tri[id].Add(vertCounter[id]);
 
-                                qcID = q.v4 = vertCounter[id];
-                                int p4 = qcID;
+                                int p4 = q.v4 = vertCounter[id];
                                 uvNew[id][vertCounter[id]] = q.uv4;
                                 normalsNew[id][vertCounter[id]] = q.GetNormal();
                                 colorsNew[id][vertCounter[id]] = q.col4;
@@ -937,8 +931,7 @@ public class MeshBuilder : MonoBehaviour
                             {
                                 vertsNew[id][vertCounter[id]] = q.p2;
                                 tri[id].Add(vertCounter[id]);
-                                qcID = q.v2 = vertCounter[id];
-                                int p2 = qcID;
+                                int p2 = q.v2 = vertCounter[id];
                                 uvNew[id][vertCounter[id]] = q.uv2;
                                 normalsNew[id][vertCounter[id]] = q.GetNormal();
                                 colorsNew[id][vertCounter[id]] = q.col2;
@@ -946,8 +939,7 @@ public class MeshBuilder : MonoBehaviour
 
                                 vertsNew[id][vertCounter[id]] = q.p3;
                                 tri[id].Add(vertCounter[id]);
-                                qcID = q.v3 = vertCounter[id];
-                                int p3 = qcID;
+                                int p3 = q.v3 = vertCounter[id];
                                 uvNew[id][vertCounter[id]] = q.uv3;
                                 normalsNew[id][vertCounter[id]] = q.GetNormal();
                                 colorsNew[id][vertCounter[id]] = q.col3;
@@ -955,8 +947,7 @@ public class MeshBuilder : MonoBehaviour
 
                                 vertsNew[id][vertCounter[id]] = q.p4;
                                 tri[id].Add(vertCounter[id]);
-                                qcID = q.v4 = vertCounter[id];
-                                int p4 = qcID;
+                                int p4 = q.v4 = vertCounter[id];
                                 uvNew[id][vertCounter[id]] = q.uv4;
                                 normalsNew[id][vertCounter[id]] = q.GetNormal();
                                 colorsNew[id][vertCounter[id]] = q.col4;
@@ -966,8 +957,7 @@ public class MeshBuilder : MonoBehaviour
 
                                 vertsNew[id][vertCounter[id]] = q.p1;
                                 tri[id].Add(vertCounter[id]);
-                                qcID = q.v1 = vertCounter[id];
-                                int p1 = qcID;
+                                int p1 = q.v1 = vertCounter[id];
                                 uvNew[id][vertCounter[id]] = q.uv1;
                                 normalsNew[id][vertCounter[id]] = q.GetNormal();
                                 colorsNew[id][vertCounter[id]] = q.col1;
@@ -1038,7 +1028,7 @@ public class MeshBuilder : MonoBehaviour
                             _meshFilter[x].mesh.Clear();
                         }
                     }
-                    else if (_meshFilter[x] != null)
+                    else
                     {
                         _meshFilter[x].mesh.Clear();
                     }
