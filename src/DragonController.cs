@@ -171,8 +171,7 @@ public class DragonController : MonoBehaviour
 	// Use this for initialization
 	private void Start()
 	{
-		var camTarget = new GameObject("DragonCameraTarget");
-		cameraTarget = camTarget.transform;
+		cameraTarget = new GameObject("DragonCameraTarget").transform;
 
 		_animator = GetComponent<Animator>();
 		_transform = GetComponent<Transform>();
@@ -182,7 +181,7 @@ public class DragonController : MonoBehaviour
 
 		for (var i = 0; i < tailColliders.Length; i++) tailBaseSizes[i] = tailColliders[i].radius;
 
-		health = (float) GM.theDragon.health;
+		health = GM.theDragon.health;
 
 		startSkinColor = _skinRenderer.material.color;
 	}
@@ -276,8 +275,6 @@ public class DragonController : MonoBehaviour
 
 		currentAnimation = _animator.GetCurrentAnimatorStateInfo(0).nameHash;
 
-		var neckEulerCurrent = neckAimer.localEulerAngles;
-
 		// The head leans toward whichever side the target is on. The size of the angle is clamped
 		// to 60 degrees later, in LateUpdate.
 		if (left < right)
@@ -322,7 +319,7 @@ public class DragonController : MonoBehaviour
 		
 		// Runs in LateUpdate so the aim offsets are applied after the Animator has posed the bones
 		// this frame.
-		if (restrictHeadMovement == false)
+		if (!restrictHeadMovement)
 		{
 			headEuler.z = Mathf.Clamp(headEuler.z, -60, 60);
 			// aimerLerpSpeed is used directly as the lerp factor. Any value of 1 or more snaps the
@@ -370,23 +367,21 @@ public class DragonController : MonoBehaviour
 
 	private void LaunchFireball()
 	{
-		var grenade = Instantiate(fireballPrefab, projectileOriginPoint.position, Quaternion.identity) as Projectile;
+		var fireball = Instantiate(fireballPrefab, projectileOriginPoint.position, Quaternion.identity) as Projectile;
 
 		// Aims at the lead point at 15 units per second with a slight upward bias. The fireball is
 		// destroyed after 3 seconds whether or not it hits.
-		grenade.rigidbody.velocity = (targetLeadPos - projectileOriginPoint.position).normalized * 15f + Vector3.up * 0.1f;
+		fireball.rigidbody.velocity = (targetLeadPos - projectileOriginPoint.position).normalized * 15f + Vector3.up * 0.1f;
 
-		grenade.damage = Random.Range(50, 75);
+		fireball.damage = Random.Range(50, 75);
 
-		Destroy(grenade.gameObject, 3);
+		Destroy(fireball.gameObject, 3);
 	}
 
 	private void UpdateTailSwipeCount()
 	{
 		hasTailSwept = true;
 		useTailSwipe = false;
-
-		var angle = Vector3.Angle(flattenedDragonPos - flattenedTargetPos, _transform.forward);
 
 		// A tail swipe always chains straight into a tail slam. hasTailSwept makes the next turn
 		// treat the target as being in front.
@@ -480,7 +475,7 @@ public class DragonController : MonoBehaviour
 		return 0;
 	}
 
-	public void DamageUnit(float amount, CharController by)
+	public void DamageUnit(float amount, CharController attacker)
 	{
 		FlashUnit();
 
@@ -493,7 +488,7 @@ public class DragonController : MonoBehaviour
 
 		if (blood != null)
 		{
-			var pos = _collider.ClosestPointOnBounds(by._transform.position);
+			var pos = _collider.ClosestPointOnBounds(attacker._transform.position);
 			pos.y = _transform.position.y;
 
 			blood.Play(0, pos);
@@ -533,7 +528,7 @@ public class DragonController : MonoBehaviour
 		return vel * dist.normalized;
 	}
 
-	// PARTICLE EXETRNALS
+	// PARTICLE EXTERNALS
 	public void ToggleFire(bool state, bool extendSmoke = false)
 	{
 		if (state)
@@ -768,18 +763,18 @@ public class DragonController : MonoBehaviour
 
 				// A moving target gets an extra 45-degree offset in front, or 25 degrees behind,
 				// in the turn direction, so the turn leads the player's motion.
-				float distance = attackingFront ? 45 : 25;
+				float leadAngle = attackingFront ? 45 : 25;
 
 				if (turnLeft)
 				{
 					if (target.GetComponent<CharController>().moving)
-						pointer.Rotate(Vector3.up, -distance);
+						pointer.Rotate(Vector3.up, -leadAngle);
 					_animator.CrossFade(Turn90_Left, 0.2f);
 				}
 				else
 				{
 					if (target.GetComponent<CharController>().moving)
-						pointer.Rotate(Vector3.up, distance);
+						pointer.Rotate(Vector3.up, leadAngle);
 					_animator.CrossFade(Turn90_Right, 0.2f);
 				}
 

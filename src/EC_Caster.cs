@@ -77,10 +77,10 @@ public class EC_Caster : EnemyController
 		}
 		else
 		{
-			int num = anims_RangedAttacks[ Random.Range(0, anims_RangedAttacks.Length) ];
-			_animator.CrossFade( num, 0.2f );
+			int anim = anims_RangedAttacks[ Random.Range(0, anims_RangedAttacks.Length) ];
+			_animator.CrossFade( anim, 0.2f );
 			if(_pview.isMine && NM.inst.isOnlineGame && !NM.inst.inTransition)
-				_pview.RPC("Network_CrossfadeAnimation", PhotonTargets.Others, num, 0.2f, 0, 0f);
+				_pview.RPC("Network_CrossfadeAnimation", PhotonTargets.Others, anim, 0.2f, 0, 0f);
 		}
 	}
 	

@@ -68,8 +68,8 @@ public class EC_GolemMini : EnemyController
 		pos.z += UnityEngine.Random.Range(-scatterRange, scatterRange);
 		// Rocks start half a unit below the golem, within plus or minus scatterRange on x and z.
 		pos.y = this.transform.position.y - 0.5f;
-		GameObject o = Instantiate(prefab, pos, UnityEngine.Random.rotation) as GameObject;
-		o.transform.parent = slot;
+		GameObject rock = Instantiate(prefab, pos, UnityEngine.Random.rotation) as GameObject;
+		rock.transform.parent = slot;
 		GoTweenConfig config = new GoTweenConfig();
 		config.localPosition(Vector3.zero);
 		config.localRotation(Vector3.zero);
@@ -78,9 +78,9 @@ public class EC_GolemMini : EnemyController
 		// Each tween lasts between 0.5 and 1 times spawnTime, with up to a 0.2 times spawnTime
 		// delay. For example, with spawnTime 1 a tween ends within 1.2 s, slightly after
 		// DelaySetup enables the animator at 1 s.
-		Go.to(o.transform, spawnTime - UnityEngine.Random.Range(0f, spawnTime*0.5f), config);
+		Go.to(rock.transform, spawnTime - UnityEngine.Random.Range(0f, spawnTime*0.5f), config);
 		
-		return o;
+		return rock;
 	}
 	
 	IEnumerator DelaySetup(float time)
@@ -103,13 +103,13 @@ public class EC_GolemMini : EnemyController
 			{
 				// Each rock gets its own physics and is unparented, so it survives the unit as
 				// loose debris.
-				Rigidbody r = spawnedRocks[i].AddComponent<Rigidbody>();
-				BoxCollider b = spawnedRocks[i].AddComponent<BoxCollider>();
-				b.size = new Vector3(0.1f, 0.1f, 0.1f);
-				b.center = Vector3.zero;
+				Rigidbody body = spawnedRocks[i].AddComponent<Rigidbody>();
+				BoxCollider box = spawnedRocks[i].AddComponent<BoxCollider>();
+				box.size = new Vector3(0.1f, 0.1f, 0.1f);
+				box.center = Vector3.zero;
 				spawnedRocks[i].layer = layer;
 				spawnedRocks[i].transform.parent = null;
-				r.AddForce(addForce, ForceMode.Impulse);
+				body.AddForce(addForce, ForceMode.Impulse);
 				LevelManager.inst.AddPlayOnlyGameObject(spawnedRocks[i]);
 			}
 		}

@@ -57,8 +57,8 @@ public class EC_Heavy : EnemyController
 			// The angle is between the facing direction and the direction to the target. Under 10
 			// degrees counts as frontal, under 90 uses the 90-degree turn, otherwise the
 			// 180-degree turn.
-			float a = Vector3.Angle(this._transform.position - targetController._transform.position, -this._transform.forward);
-			if(a < 10f)
+			float angle = Vector3.Angle(this._transform.position - targetController._transform.position, -this._transform.forward);
+			if(angle < 10f)
 			{
 				if(_pview.isMine && NM.inst.isOnlineGame && !NM.inst.inTransition)
 					_pview.RPC("Network_CrossfadeAnimation", PhotonTargets.Others, anim_AttackFrontal, 0.2f, 0, 0f);
@@ -70,17 +70,17 @@ public class EC_Heavy : EnemyController
 				left = Vector3.Dot(this.transform.TransformDirection( Vector3.right ), targetController._transform.position - this.transform.position) < 0;
 				if(left)
 				{
-					int num = a < 90 ? anim_Left90 : anim_Left180;
+					int anim = angle < 90 ? anim_Left90 : anim_Left180;
 					if(_pview.isMine && NM.inst.isOnlineGame && !NM.inst.inTransition)
-						_pview.RPC("Network_CrossfadeAnimation", PhotonTargets.Others, num, 0.2f, 0, 0f);
-					_animator.CrossFade(num, 0.2f);
+						_pview.RPC("Network_CrossfadeAnimation", PhotonTargets.Others, anim, 0.2f, 0, 0f);
+					_animator.CrossFade(anim, 0.2f);
 				}
 				else
 				{
-					int num = a < 90 ? anim_Right90 : anim_Right180;
+					int anim = angle < 90 ? anim_Right90 : anim_Right180;
 					if(_pview.isMine && NM.inst.isOnlineGame && !NM.inst.inTransition)
-						_pview.RPC("Network_CrossfadeAnimation", PhotonTargets.Others, num, 0.2f, 0, 0f);
-					_animator.CrossFade(num, 0.2f);
+						_pview.RPC("Network_CrossfadeAnimation", PhotonTargets.Others, anim, 0.2f, 0, 0f);
+					_animator.CrossFade(anim, 0.2f);
 				}
 			}
 		}

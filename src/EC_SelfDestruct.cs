@@ -15,7 +15,7 @@ public class EC_SelfDestruct : EnemyController
 	public LayerMask explodeMask = -1;
 	public float explodeRadius = 3f;
 	
-	Color startC;
+	Color startColor;
 	bool ticked;
 	public float explodeDamageMultiplier = 1.5f;
 	
@@ -24,18 +24,18 @@ public class EC_SelfDestruct : EnemyController
 	{
 		// The red flashes cover 0.5, 0.25, 0.12, 0.07 and 0.06 of explodeTimer, so the sequence
 		// totals exactly explodeTimer.
-		startC = _skinRenderer.material.GetColor("_Color");
+		startColor = _skinRenderer.material.GetColor("_Color");
 		
 		_skinRenderer.material.SetColor("_Color", Color.red);
 		yield return new WaitForSeconds(explodeTimer * 0.5f);
 		
-		_skinRenderer.material.SetColor("_Color", startC);
+		_skinRenderer.material.SetColor("_Color", startColor);
 		yield return new WaitForSeconds(explodeTimer * 0.25f);
 		
 		_skinRenderer.material.SetColor("_Color", Color.red);
 		yield return new WaitForSeconds(explodeTimer * 0.12f);
 		
-		_skinRenderer.material.SetColor("_Color", startC);
+		_skinRenderer.material.SetColor("_Color", startColor);
 		yield return new WaitForSeconds(explodeTimer * 0.07f);
 		
 		_skinRenderer.material.SetColor("_Color", Color.red);

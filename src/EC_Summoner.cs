@@ -17,7 +17,7 @@ public class EC_Summoner : EnemyController
 	public GameObject localSummoningEffect;
 	public GameObject targetSummoningEffect;
 	public float minSummonFrequency = 5f;
-	private float timeinMeleeRange;
+	private float timeInMeleeRange;
 
 	protected int anim_summon = Animator.StringToHash("Base Layer.Summon");
 	protected int anim_closeAttack = Animator.StringToHash("Base Layer.Attack");
@@ -127,7 +127,7 @@ public class EC_Summoner : EnemyController
 			else
 			{
 				// Do attack
-				timeinMeleeRange += Time.deltaTime;
+				timeInMeleeRange += Time.deltaTime;
 				// Flattened to the summoner's height so it turns without tilting.
 				Vector3 lookAt = targetController._transform.position;
 				lookAt.y = _transform.position.y;
@@ -135,9 +135,9 @@ public class EC_Summoner : EnemyController
 
 				// The timer resets only when an attack starts, so a target that leaves melee range
 				// and returns keeps the time already built up.
-				if(timeinMeleeRange > timeBeforeMeleeAttack)
+				if(timeInMeleeRange > timeBeforeMeleeAttack)
 				{
-					timeinMeleeRange = 0;
+					timeInMeleeRange = 0;
 					StartAttack ();
 				}
 			}

@@ -35,8 +35,7 @@ public class EC_Teleporter : EnemyController
 			_collider.enabled = false;
 			_rigidbody.velocity = Vector3.zero;
 			_transform.LookAt(targetTeleport._centerTop);
-			Vector3 newP = Vector3.MoveTowards(_transform.position, targetTeleport._centerTop, teleportMoveSpeed);
-			_transform.position = newP;
+			_transform.position = Vector3.MoveTowards(_transform.position, targetTeleport._centerTop, teleportMoveSpeed);
 			
 			// The 0.5 snap radius has to be larger than teleportMoveSpeed, or the enemy can hop
 			// back and forth past the target point.

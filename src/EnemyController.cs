@@ -187,10 +187,10 @@ public class EnemyController : MonoBehaviour
 	{
 		foreach (RPGCharacter c in GM.theCharacters)
 		{
-			CharController p = c.controller;
-			if (p != null && p.health > 0f && Vector3.Distance(p._transform.position, _transform.position) <= awakeCollider.radius)
+			CharController player = c.controller;
+			if (player != null && player.health > 0f && Vector3.Distance(player._transform.position, _transform.position) <= awakeCollider.radius)
 			{
-				targetController = p;
+				targetController = player;
 				OnEnteredCombat();
 				return;
 			}
