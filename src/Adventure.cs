@@ -150,22 +150,21 @@ public class Adventure
         AdventureRatings r = AdventureManager.inst.ratings.Find(p => p.id == id);
         if (r != null)
         {
-            int newRate = rate;
             // A current_like of 0 means no earlier vote, so "new" is sent; otherwise "rep" and
             // "old" are sent so the server can swap the vote.
-            bool NewRate = r.current_like == 0;
-            int CachedLike = r.current_like;
+            bool isNewVote = r.current_like == 0;
+            int oldLike = r.current_like;
             // Changed locally before the request, and not rolled back if it fails.
             r.current_like = rate;
 
             WWWForm form = new WWWForm();
             form.AddField("id", id);
-            if (NewRate)
-                form.AddField("new", newRate);
+            if (isNewVote)
+                form.AddField("new", rate);
             else
             {
-                form.AddField("rep", newRate);
-                form.AddField("old", CachedLike);
+                form.AddField("rep", rate);
+                form.AddField("old", oldLike);
             }
             CoroutineHandler.DataConnection(form, "http://levels.example/put_adventure_ratings2.php", SendRatingsComplete);
         }
@@ -180,11 +179,11 @@ public class Adventure
             if (r != null)
             {
                 Debug.Log("Data: " + data);
-                string[] s = data.Split("|"[0]);
-                r.likes = Convert.ToInt32(s[1]);
-                r.dislikes = Convert.ToInt32(s[2]);
-                r.nlikes = Convert.ToInt32(s[3]);
-                Debug.LogError("Send Rating Successful = " + name + " likes:" + s[1] + " dislikes:" + s[2]);
+                string[] fields = data.Split("|"[0]);
+                r.likes = Convert.ToInt32(fields[1]);
+                r.dislikes = Convert.ToInt32(fields[2]);
+                r.nlikes = Convert.ToInt32(fields[3]);
+                Debug.LogError("Send Rating Successful = " + name + " likes:" + fields[1] + " dislikes:" + fields[2]);
             }
         }
         else

@@ -43,7 +43,7 @@ public class AdventureObjectiveData
 			
 			// Keys below 100 count as single-player and 100 or above as multiplayer, so keys 5 and
 			// 120 give singleplayer 1 and multiplayer 1.
-			if ((int)objective.Key < 100)
+			if (objective.Key < 100)
 				++singleplayer;
 			else
 				++multiplayer;

@@ -151,7 +151,7 @@ public class AnalyticsManager : MonoBehaviour {
 			for(int p=0; path != null && p<path.Length; p++) {
 				if(path[p] != null)
 					path[p].StopDrawing3DAuto();
-                path[p] = null;
+				path[p] = null;
 			}
 			foreach(AnalyticsPopup ap in popups)
 				ap.Kill();
@@ -169,7 +169,7 @@ public class AnalyticsManager : MonoBehaviour {
 			for(int p=0; p<path.Length; p++) {
 				if(path[p] != null) {
 					path[p].StopDrawing3DAuto();
-	                path[p] = null;
+					path[p] = null;
 				}
 			}
 		}

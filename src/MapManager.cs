@@ -80,9 +80,6 @@ public class MapManager : MonoBehaviour
 		{
 			for(int y = 0; y < mapHeightmap.height; y++) 
 			{
-				// Tiles are spaced multi units apart, so pixel (3, 2) lands at world (27, 0, 18).
-				float yy = (y * multi);
-				Vector3 pos = new Vector3(x * multi, 0, yy);
 				Color pix = mapHeightmap.GetPixel(x, y);
 
 				me = new MapEntry();
@@ -112,12 +109,10 @@ public class MapManager : MonoBehaviour
 		// Saving before building means a fresh map is persisted even if building fails partway.
 		Save();		
 
-		StartCoroutine(BuildeMap());
-
-		me = null;
+		StartCoroutine(BuildMap());
 	}
 
-	IEnumerator BuildeMap()
+	IEnumerator BuildMap()
 	{	
 		// Only the first home entry is used; the others play no part in placing the map.
 		MapEntry homeTile = _map.Find( x => x.t == 0);  // 0 is home, 1 is land, 2 is water
@@ -194,18 +189,18 @@ public class MapManager : MonoBehaviour
 							if (a != null)
 							{
 
-								int rat = 0;
-								bool rep = false;
-								AdventureRatings ar = AdventureManager.inst.ratings.Find( p => p.id == me.a);
-								if (ar != null)
+								int rating = 0;
+								bool reported = false;
+								AdventureRatings adventureRating = AdventureManager.inst.ratings.Find( p => p.id == me.a);
+								if (adventureRating != null)
 								{
-									rat = ar.current_like;
+									rating = adventureRating.current_like;
 									// A report value of -1 means none, so any value from 0 up
 									// counts as reported.
-									rep = (ar.current_report > -1);
+									reported = (adventureRating.current_report > -1);
 								}
 
-								m.populateData(a.name, a.creator, a.complete > 0, a.diff, rat, rep, (a.creatorid != "SOLLERIO"), a.isNew);
+								m.populateData(a.name, a.creator, a.complete > 0, a.diff, rating, reported, (a.creatorid != "SOLLERIO"), a.isNew);
 								m.SetBlocked(a.reported > -1);
 
 								// load the images
@@ -231,42 +226,42 @@ public class MapManager : MonoBehaviour
 		yield return null;
 		mapBounds = new Bounds(spawnedMarkers[0].collider.bounds.center, Vector3.zero);
 
-		MapMarker mme = null;
-		MapEntry n = null;
+		MapMarker spawned = null;
+		MapEntry neighbour = null;
 		for (int i = 0; i < spawnedMarkers.Count; i++)
 		{
-			mme = spawnedMarkers[i];
+			spawned = spawnedMarkers[i];
 			// Neighbours are revealed only around home and completed adventures, so the map grows
 			// outward as adventures are finished.
-			if ((mme.adventureComplete || mme.entry.t == 0))
+			if (spawned.adventureComplete || spawned.entry.t == 0)
 			{
-				for (int j = 0; j < mme.entry.neighbours.Length; j++)
+				for (int j = 0; j < spawned.entry.neighbours.Length; j++)
 				{
-					n = mme.entry.neighbours[j];
+					neighbour = spawned.entry.neighbours[j];
 				
 					// Neighbours already built, or already handled through another tile, are
 					// skipped so shared neighbours are never instantiated twice.
-					if (n == null || _buttons.Contains(n) || (n != null && n.marker != null))
+					if (neighbour == null || _buttons.Contains(neighbour) || (neighbour != null && neighbour.marker != null))
 					{
 						continue;
 					}
 
-					GetNeighbours(n);
+					GetNeighbours(neighbour);
 
-					pos.x = n.px * multi;
-					pos.z = n.py * multi;
+					pos.x = neighbour.px * multi;
+					pos.z = neighbour.py * multi;
 
 					Transform water = null;
 					Transform button = null;
 
 					// build the tile 
-					if (n.t == 2) // water
+					if (neighbour.t == 2) // water
 					{
 						water = (Transform)Instantiate(prefabWater, pos, Quaternion.identity);
 						water.gameObject.SetActive(true);
 						water.parent = _rootWater;
 						water.localPosition = pos;
-						water.name = n.GetID();
+						water.name = neighbour.GetID();
 						// get the bounds for the map from water and empty (moved with the roots below)
 
 						mapBounds.Encapsulate(water.gameObject.collider.bounds);
@@ -274,31 +269,31 @@ public class MapManager : MonoBehaviour
 						m = water.GetComponent<MapMarker>();
 						if (m != null)
 						{					
-							m.entry = n;
-							n.marker = m;
-							if (n == homeTile)
+							m.entry = neighbour;
+							neighbour.marker = m;
+							if (neighbour == homeTile)
 							{
 								currentMarker = m;
 							}
 						}
 					}
-					else if (n.t == 1 && n.a.Length == 0) // button
+					else if (neighbour.t == 1 && neighbour.a.Length == 0) // button
 					{
 						button = (Transform)Instantiate(prefabEmpty, pos, Quaternion.identity);
 						button.gameObject.SetActive(true);
 
 						button.parent = _rootLand; 
 						button.localPosition = pos;
-						button.name = n.GetID();
+						button.name = neighbour.GetID();
 					
 						mapBounds.Encapsulate(button.gameObject.collider.bounds);
 
 						m = button.GetComponent<MapMarker>();						
 						if (m != null)
 						{
-							m.entry = n;
-							n.marker = m;
-							if (n == homeTile)
+							m.entry = neighbour;
+							neighbour.marker = m;
+							if (neighbour == homeTile)
 							{
 								currentMarker = m;
 							}
@@ -307,7 +302,7 @@ public class MapManager : MonoBehaviour
 					 
 					// The entry is recorded even when it is neither water nor empty land, so it is
 					// not looked at again.
-					_buttons.Add(n);
+					_buttons.Add(neighbour);
 				}
 			}
 		}
@@ -417,14 +412,14 @@ public class MapManager : MonoBehaviour
 				JsonReaderSettings settings = new JsonReaderSettings();
 				settings.AddTypeConverter(new IntKeyDictionaryConverter());
 				JsonReader reader = new JsonReader(json, settings);
-				IList<MapEntry> me = (IList<MapEntry>)reader.Deserialize(typeof(List<MapEntry>));   
+				IList<MapEntry> entries = (IList<MapEntry>)reader.Deserialize(typeof(List<MapEntry>));   
 
-				if (me.Count > 0)
+				if (entries.Count > 0)
 				{
-					_map = new List<MapEntry>(me);
+					_map = new List<MapEntry>(entries);
 
 					// build it
-					StartCoroutine(BuildeMap());
+					StartCoroutine(BuildMap());
 					// Returns so a loaded map is not overwritten by a new one; any failure path
 					// falls through to GenerateMap.
 					return;
@@ -458,7 +453,7 @@ public class MapManager : MonoBehaviour
 			Debug.Log("<color=\"#0088FF\">STEAM MAP PROGRESS Saved</color>");
 		}
 	
-		Debug.Log(string.Format("<color=\"#0088FF\">MAP Saved {0} entries</color>", (_map.Count )));
+		Debug.Log(string.Format("<color=\"#0088FF\">MAP Saved {0} entries</color>", _map.Count));
 	}
 
 	// **************************************************************************

@@ -70,20 +70,19 @@ namespace RPG
 			// Dedup compares against lastBit, the most recently added entry.
 			lastBit = bit;
 			bits.Add(bit);
-			bit=null;
 		}
 		
 		/// <summary>
-		/// Counts only entries whose player index equals num, defaulting to player 0.
+		/// Counts only entries whose player index equals player, defaulting to player 0.
 		/// </summary>
-		public int GetNumberSteps(int num = 0) {
-			int r = 0;
+		public int GetNumberSteps(int player = 0) {
+			int count = 0;
 			foreach (Playbit b in bits) {
-				if (b.p == num) {
-					r++;
+				if (b.p == player) {
+					count++;
 				}
 			}
-			return r;
+			return count;
 		}
 		
 		public void Display() { Debug.Log("<color=\"#0088FF\">Playthough</color>"); }
