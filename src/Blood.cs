@@ -36,9 +36,9 @@ public class Blood : MonoBehaviour
 
         PoolManager.inst.PutBlood(cachedID, this);
     }
-    public void SetParent(Transform p)
+    public void SetParent(Transform parent)
     {
-        _transform.parent = p;
+        _transform.parent = parent;
     }
     public void Kill()
     {

@@ -6,7 +6,7 @@ public class Club : Weapon
     }
     
     /// <summary>
-    /// Club allows Strength, Defense and Luck, matching other non-axe weapons.
+    /// Club allows Strength, Defense and Luck.
     /// </summary>
     public override StatType[] GetValidStats()
     {

@@ -22,7 +22,7 @@ public class Shield : Weapon
 	public override float GetShieldActiveProtection()
 	{
 		// Bit of a hack to force an one-time update on the stats :(
-		if ( checkedForUpdate == false ) {
+		if ( !checkedForUpdate ) {
 			// A zero maximum is computed once through Item; currentProtection is filled only then.
 			if ( activeProtection == 0.0f ) {
 				Item.CalculateShieldProtection( this );

@@ -20,4 +20,4 @@ public class Sword : Weapon
 							    StatType.Endurance
 							  };
 	}
-};
+}

@@ -6,7 +6,7 @@ public class UIAlertBoxOptions : MonoBehaviour {
 
 	public void OnClick () {
         // Only OK reports true, CANCEL reports false.
-        UIAlertBox.inst.ReturnChoice ((alertResponseType == AlertResponse.OK ? true : false));
+        UIAlertBox.inst.ReturnChoice (alertResponseType == AlertResponse.OK);
 	}
 
     public enum AlertResponse {

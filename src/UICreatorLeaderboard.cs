@@ -32,9 +32,9 @@ public class UICreatorLeaderboard : MonoBehaviour
         if (stat != null)
         {
             // Rows stack downward 26 units apart from y=208; row 0 sits at 208 and row 3 at 130.
-            this._transform.localPosition = new Vector3(-507f, (float)(208 - index * 26), 0f);
+            this._transform.localPosition = new Vector3(-507f, 208 - index * 26, 0f);
             base.name = string.Format("leaderboard_row_{0}", index);
-            this.back.color = ((!you) ? this.colorNotYou : this.colorYou);
+            this.back.color = (you ? this.colorYou : this.colorNotYou);
             // Rank shown is one-based, so index 0 displays as 1.
             this.rank.text = (index + 1).ToString();
             this.creator.text = stat.creator.ToUpper();

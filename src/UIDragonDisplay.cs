@@ -36,8 +36,8 @@ public class UIDragonDisplay : MonoBehaviour
 			return;
 		}
 
-		damageLabel.text = string.Format ("{0}", Mathf.RoundToInt ((float)DragonController.inst.damageDealt));
-		timeLabel.text = FormatTime ((float)DragonController.inst.timeSurvived);
+		damageLabel.text = string.Format ("{0}", Mathf.RoundToInt (DragonController.inst.damageDealt));
+		timeLabel.text = FormatTime (DragonController.inst.timeSurvived);
 	}
 
 	public string FormatTime (float time)

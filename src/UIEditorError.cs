@@ -10,10 +10,10 @@ public class UIEditorError : MonoBehaviour {
 	/// <summary>
 	/// The colour is captured here, so its alpha drives the fade in ReduceTimer.
 	/// </summary>
-	public void SetError(string e, float t = 3f) {
-		error.text= e;
+	public void SetError(string message, float duration = 3f) {
+		error.text= message;
 
-		timer = t;
+		timer = duration;
 		
 		startColor = error.color;
 	}

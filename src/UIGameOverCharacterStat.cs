@@ -9,13 +9,6 @@ public class UIGameOverCharacterStat : UnityEngine.MonoBehaviour
    public UILabel _loot;
    public UILabel _gold;
 
-   public UIGameOverCharacterStat()
-               : base()
-   {
-      return;
-   }
-
-
    public void Populate(string name, string time, int deaths, int kills, int chests, int loot, int gold)
    {
       this._name.text = name;
@@ -27,7 +20,6 @@ public class UIGameOverCharacterStat : UnityEngine.MonoBehaviour
       this._gold.text = gold.ToString();
       // Populate also re-shows a row that Hide turned off.
       this.root.SetActive(true);
-      return;
    }
 
 
@@ -43,16 +35,14 @@ public class UIGameOverCharacterStat : UnityEngine.MonoBehaviour
       this._loot.text = loot.ToString();
       this._gold.text = gold.ToString();
       // Totals row sits one row below the last character row, rows being 24 units apart; with 3
-      // characters it lands at y = -96. GM is not shown here, so only the count is relied on.
+      // characters it lands at y = -96.
       this.transform.localPosition = new UnityEngine.Vector3(0f, (GM.theCharacters.Count + 1) * -24, 0f);
       this.root.SetActive(true);
-      return;
    }
 
 
    public void Hide()
    {
       this.root.SetActive(false);
-      return;
    }
 }

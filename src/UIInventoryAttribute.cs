@@ -28,7 +28,7 @@ public class UIInventoryAttribute : MonoBehaviour
 
     public void Populate(int val, int pos, int compare = 0, bool ignore = true)
     {
-        this.root.transform.localPosition = new Vector3(0f, (float)pos, 0f);
+        this.root.transform.localPosition = new Vector3(0f, pos, 0f);
         // Clearing the arrows first means a row toggled off by a zero value does not keep a stale
         // arrow.
         if (!ignore)
@@ -57,7 +57,7 @@ public class UIInventoryAttribute : MonoBehaviour
     /// </summary>
     public void PopulateX(int val, int pos, int compare = 0, bool ignore = true)
     {
-        this.root.transform.localPosition = new Vector3((float)pos, 0f, 0f);
+        this.root.transform.localPosition = new Vector3(pos, 0f, 0f);
         if (!ignore)
         {
             this.Compare(0);

@@ -14,19 +14,19 @@ public class UIInventoryLine : MonoBehaviour
 
     public void Populate(Vector3 pos, float scrollY = 0f)
     {
-        Vector3 a = pos - this.lineSegments[0].localPosition;
+        Vector3 offset = pos - this.lineSegments[0].localPosition;
         // The 45 offset shifts the target relative to the scroll position before clamping.
-        float num = scrollY - 45f;
+        float scrollOffset = scrollY - 45f;
         // Length is clamped so the line never runs above the first segment or below -3000, then
         // made positive.
-        this.vLine.width = Mathf.Abs(Mathf.Clamp(Mathf.RoundToInt(a.y + num), -3000, Mathf.RoundToInt(this.lineSegments[0].localPosition.y)));
-        this.lineSegments[2].localPosition = new Vector3(this.lineSegments[2].localPosition.x, Mathf.Clamp(a.y + 1f + num, -3000f, this.lineSegments[0].localPosition.y), 0f);
+        this.vLine.width = Mathf.Abs(Mathf.Clamp(Mathf.RoundToInt(offset.y + scrollOffset), -3000, Mathf.RoundToInt(this.lineSegments[0].localPosition.y)));
+        this.lineSegments[2].localPosition = new Vector3(this.lineSegments[2].localPosition.x, Mathf.Clamp(offset.y + 1f + scrollOffset, -3000f, this.lineSegments[0].localPosition.y), 0f);
         if (this.charPanel.owner.rpgCharacter.inputMode != InputMode.Gamepad)
         {
-            this.scaleFactor = a.y + num;
+            this.scaleFactor = offset.y + scrollOffset;
             // Outside the range (1, -Screen.height) the target is off-screen, so segments hide and
             // an arrow points toward it.
-            if (this.scaleFactor > 1f || this.scaleFactor < (float)(-(float) Screen.height))
+            if (this.scaleFactor > 1f || this.scaleFactor < -Screen.height)
             {
                 if (this.lineSegments[0].gameObject.activeSelf)
                 {

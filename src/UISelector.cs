@@ -41,15 +41,15 @@ public class UISelector : MonoBehaviour
         && controlWidth > 400
         && controlWidth < 800)
 		{
-            float w = controlWidth;
-			_highlight.localScale = new Vector3(w, 60.0f, 1.0f);
+            float width = controlWidth;
+			_highlight.localScale = new Vector3(width, 60.0f, 1.0f);
             // Half width rounded to whole units, e.g. 500 gives 250, so the arrows sit at -243 and
             // 243.
-            float ww = Mathf.Round(w * 0.5f);
-            _buttonLeft.localPosition = new Vector3(-ww + 7.0f, 0.0f, 0.0f);
-            _buttonRight.localPosition = new Vector3(ww - 7.0f, 0.0f, 0.0f);
-            _strip.localScale = new Vector3(w - 180.0f, 50.0f, 1.0f);
-            _title.localPosition = new Vector3(-ww + 240.0f, 0.0f, 0.0f);
+            float halfWidth = Mathf.Round(width * 0.5f);
+            _buttonLeft.localPosition = new Vector3(-halfWidth + 7.0f, 0.0f, 0.0f);
+            _buttonRight.localPosition = new Vector3(halfWidth - 7.0f, 0.0f, 0.0f);
+            _strip.localScale = new Vector3(width - 180.0f, 50.0f, 1.0f);
+            _title.localPosition = new Vector3(-halfWidth + 240.0f, 0.0f, 0.0f);
 			oldWidth = controlWidth;
 		}
 	}

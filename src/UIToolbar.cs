@@ -15,10 +15,6 @@ public class UIToolbar : MonoBehaviour
 	public UIContainer container;
 	public UIDraggablePanel dragPanel;
 
-	public UIToolbar()
-	{
-	}
-
 	/// <summary>
 	/// Keeps the gamepad selection on a shown control: a hidden or missing one gives way to the
 	/// first shown.

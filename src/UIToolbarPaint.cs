@@ -12,8 +12,6 @@ public class UIToolbarPaint : UIToolbar {
     SortedDictionary <string, List<MeshMaterial>> categories = new SortedDictionary <string, List<MeshMaterial>> ();
     public List <UITextureSample> samples = new List<UITextureSample> ();
     
-    public UIToolbarPaint() : base() { }
-    
     // Populate the bar of tabs
     public override void PopulateInitial () {
         
@@ -105,7 +103,7 @@ public class UIToolbarPaint : UIToolbar {
                             newSample.SetSample (material.material, materialID, 0, isCurrent, material.description);
                             
                             // Quick hack to tint the items...
-                            if ((int)material.stripPriority < 10) {
+                            if (material.stripPriority < MeshPriotiry.None) {
                                 newSample.SetColorTint (material.stripPriority);
                             }
                             

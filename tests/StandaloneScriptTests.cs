@@ -8,7 +8,7 @@ using Xunit;
 
 public class Thing : Singleton<Thing> { }
 
-public class FirstFilesTests : EngineTest
+public class StandaloneScriptTests : EngineTest
 {
 	[Fact]
 	public void ObjectiveCountsSplitAtKey100()
